@@ -99,9 +99,16 @@ namespace Intel.Ixterix.Logging
 
                     //Create and adjust rights on the log directory.
                     DirectoryInfo di = Directory.CreateDirectory(logDirectory);
-                    DirectorySecurity ds = di.GetAccessControl();
-                    ds.AddAccessRule(new FileSystemAccessRule(everyone, FileSystemRights.FullControl, AccessControlType.Allow));
-                    di.SetAccessControl(ds);
+                    try
+                    {
+                        DirectorySecurity ds = di.GetAccessControl();
+                        ds.AddAccessRule(new FileSystemAccessRule(everyone, FileSystemRights.FullControl, AccessControlType.Allow));
+                        di.SetAccessControl(ds);
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                        //Directory access rules exist on Windows only (not under Mono); the directory keeps the rights it has.
+                    }
                     TruncateLogDirectory(di, logName, "log");
                     
                     //Add the appropriate trace listeners.

@@ -5,7 +5,9 @@ namespace Intel.Ixterix.Common.Extensions
 
     using Intel.Ixterix.Logging;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Injection;
+    using Unity.Lifetime;
 
     /// <summary>
     /// Defines a set of extensions for the Unity IoC container

@@ -8,7 +8,7 @@ namespace Intel.Ixterix.Common.ManagedWrappers
     using System.Threading;
 
     using Intel.Ixterix.Logging;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Wraps the native APIs to communicate with a driver
