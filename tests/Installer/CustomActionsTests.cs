@@ -3,6 +3,7 @@ namespace Intel.Ixterix.Tests.Installer
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.IO.Packaging;
 
     using Microsoft.Deployment.WindowsInstaller;
 
@@ -18,14 +19,11 @@ namespace Intel.Ixterix.Tests.Installer
         public void DecompressZipUnpacksEveryPartToItsRelativePath()
         {
             string zip = Path.Combine(this.folder, "BririroFiles.zip");
-            // The tests do not reference WindowsBase, so System.IO.Packaging is reached by name.
-            Type packageType = Type.GetType("System.IO.Packaging.Package, WindowsBase, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true);
-            using (var package = (IDisposable)packageType.GetMethod("Open", new[] { typeof(string), typeof(FileMode) }).Invoke(null, new object[] { zip, FileMode.Create }))
+            using (var package = Package.Open(zip, FileMode.Create))
             {
                 foreach (string name in new[] { "/setup.txt", "/docs/readme.txt" })
                 {
-                    object part = packageType.GetMethod("CreatePart", new[] { typeof(Uri), typeof(string) }).Invoke(package, new object[] { new Uri(name, UriKind.Relative), "text/plain" });
-                    using (var writer = new StreamWriter((Stream)part.GetType().GetMethod("GetStream", Type.EmptyTypes).Invoke(part, null)))
+                    using (var writer = new StreamWriter(package.CreatePart(new Uri(name, UriKind.Relative), "text/plain").GetStream()))
                     {
                         writer.Write(name);
                     }
