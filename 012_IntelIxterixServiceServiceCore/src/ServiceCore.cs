@@ -9,7 +9,7 @@ namespace Intel.Ixterix.Service.ServiceCore
     using Intel.Ixterix.Logging;
     using Intel.Ixterix.Service.ServiceCore.Interfaces;
     using Intel.Ixterix.Service.ServiceCore.Services;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Core object for the purposes of controlling and exposing the LSP Service Core.
