@@ -7,8 +7,9 @@ using System.Timers;
 using Intel.Ixterix.Common;
 using Intel.Ixterix.ConfigurationProviders;
 using Intel.Ixterix.Logging;
-using Intel.Ixterix.NotificationAgent.NotificationService;
-using Microsoft.Practices.Unity;
+using Intel.Ixterix.Console.NotificationService;
+using Unity;
+using Unity.Resolution;
 
 namespace Intel.Ixterix.NotificationAgent.Managers
 {

@@ -5,7 +5,7 @@ using System.ServiceModel;
 using System.ServiceProcess;
 using Intel.Ixterix.Common;
 using Intel.Ixterix.Logging;
-using Intel.Ixterix.NotificationAgent.NotificationService;
+using Intel.Ixterix.Console.NotificationService;
 
 using Timespan = System.TimeSpan;
 
