@@ -13,6 +13,14 @@ namespace Intel.Ixterix.Common.ManagedWrappers
         public int Right;
         public int Top;
         public int Bottom;
+
+        public Margins(int left, int top, int right, int bottom)
+        {
+            this.Left = left;
+            this.Top = top;
+            this.Right = right;
+            this.Bottom = bottom;
+        }
     }
 
     /// <summary>

@@ -1,0 +1,19 @@
+namespace Intel.Ixterix.Common.Wpf
+{
+    using System.ComponentModel;
+    using System.Windows;
+
+    /// <summary>
+    /// Tells whether the code runs inside a XAML designer
+    /// </summary>
+    public static class DesignerHelper
+    {
+        public static bool IsIsDesignMode
+        {
+            get
+            {
+                return DesignerProperties.GetIsInDesignMode(new DependencyObject());
+            }
+        }
+    }
+}
