@@ -2,6 +2,7 @@ namespace Intel.Ixterix.Networking.WakeManager
 {
     using System;
     using System.Collections.Generic;
+    using System.Configuration;
     using System.Globalization;
     using System.Net;
     using System.Net.Sockets;
@@ -42,10 +43,11 @@ namespace Intel.Ixterix.Networking.WakeManager
             }
 
             // The socket is connected to the broadcast address on port 7, so each Send goes to
-            // every host on the local segment.
+            // every host on the local segment. The appSettings value WakePacketAddress, when set,
+            // takes the broadcast address's place.
             using (UdpClient xmitSocket = new UdpClient())
             {
-                xmitSocket.Connect(IPAddress.Broadcast, 7);
+                xmitSocket.Connect(IPAddress.Parse(ConfigurationManager.AppSettings["WakePacketAddress"] ?? IPAddress.Broadcast.ToString()), 7);
 
                 ////            /* WakeOnLAN uses a magic packet: 
                 ////             * 6 bytes of 0xFF followed by the remote machine MAC address repeated 16 times 
