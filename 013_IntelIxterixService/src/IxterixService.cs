@@ -6,7 +6,7 @@ namespace Intel.Ixterix.Service
     using Intel.Ixterix.Logging;
     using Intel.Ixterix.Service.ServiceCore;
     using Intel.Ixterix.Service.ServiceCore.Interfaces;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     public class IxterixService : ServiceBase
     {

@@ -8,7 +8,7 @@ namespace Intel.Ixterix.Service
     using Intel.Ixterix.ConfigurationProviders;
     using Intel.Ixterix.Logging;
     using Intel.Ixterix.Service.ServiceCore;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Win32;
 
     public static class Program
