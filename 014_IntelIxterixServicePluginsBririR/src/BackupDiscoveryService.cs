@@ -3,7 +3,7 @@ using System.ServiceModel;
 using Intel.Ixterix.Common;
 using Intel.Ixterix.ConfigurationProviders;
 using Intel.Ixterix.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Intel.Ixterix.ServicePlugins.BririRo
 {

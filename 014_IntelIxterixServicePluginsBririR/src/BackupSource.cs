@@ -7,7 +7,7 @@ using Intel.Ixterix.Common.Extensions;
 using Intel.Ixterix.Logging;
 using Intel.Ixterix.Service.ServiceCore;
 using Intel.Ixterix.Service.ServiceCore.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Intel.Ixterix.ServicePlugins.BririRo
 {

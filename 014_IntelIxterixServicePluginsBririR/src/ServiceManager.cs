@@ -5,7 +5,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using Intel.Ixterix.Common;
 using Intel.Ixterix.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Intel.Ixterix.ServicePlugins.BririRo
 {
