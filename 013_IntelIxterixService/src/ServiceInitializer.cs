@@ -8,6 +8,7 @@ namespace Intel.Ixterix.Service
     using Intel.Ixterix.ConfigurationProviders;
     using Intel.Ixterix.Logging;
     using Intel.Ixterix.Service.ServiceCore.Interfaces;
+    using Intel.Ixterix.ServicePlugins.BririRo;
     using Intel.Ixterix.ServicePlugins.Networking;
     using Microsoft.Win32;
     using Unity;
@@ -48,6 +49,7 @@ namespace Intel.Ixterix.Service
 
             // Each plugin under its own name, so that ResolveAll<IServicePlugin> finds them all.
             container.RegisterType<IServicePlugin, NetworkingNotificationSource>("Networking");
+            container.RegisterType<IServicePlugin, BackupSource>("BririRoBackupPluginV1");
 
             base.OnInitializationComplete();
         }
@@ -62,6 +64,7 @@ namespace Intel.Ixterix.Service
             return new Dictionary<string, object>
                 {
                     { "IxterixService::ProtectedStorageSource::VolumeNumber", 0 },
+                    { "BackupPlugin::ServiceSystemId", Environment.MachineName },
                 };
         }
     }

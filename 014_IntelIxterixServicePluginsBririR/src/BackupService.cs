@@ -66,6 +66,7 @@ namespace Intel.Ixterix.ServicePlugins.BririRo
         {
             // removes the device (if present) from the list
             this.clients.Remove(clientId);
+            this.NotifyStateChanged(new ClientDevice(clientId));
             LoggingManager.Logger.LogInformation(string.Format(CultureInfo.InvariantCulture, "[BackupService] Client with ID '{0}' removed", clientId));
         }
 
