@@ -12,7 +12,8 @@ using Intel.Ixterix.Console.Models;
 using Intel.Ixterix.Console.ViewModels;
 using Intel.Ixterix.Logging;
 using Intel.Ixterix.SoftwareUpdateLib;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
 
 namespace Intel.Ixterix.Console
 {
@@ -120,12 +121,12 @@ namespace Intel.Ixterix.Console
 			this.container.RegisterType<ICommandLineParser, CommandLineParser>();
 
 			// Register the ViewController as a singleton.
-			this.container.RegisterSingleton<IViewController, ViewController>();
-			this.container.RegisterSingleton<IStorageWatcher, StorageWatcher>();
+			Intel.Ixterix.Common.Extensions.UnityContainerExtensions.RegisterSingleton<IViewController, ViewController>(this.container);
+			Intel.Ixterix.Common.Extensions.UnityContainerExtensions.RegisterSingleton<IStorageWatcher, StorageWatcher>(this.container);
 			// InjectionMethod makes Unity call Initialize on the instance after it is built.
 			// Because this is a singleton, that happens once.
-			this.container.RegisterSingleton<IPartitionManager, PartitionManager>(
-				new InjectionMethod("Initialize"));
+			Intel.Ixterix.Common.Extensions.UnityContainerExtensions.RegisterSingleton<IPartitionManager, PartitionManager>(
+				this.container, new InjectionMethod("Initialize"));
 
 			LoggingManager.Logger.LogInformation(
 				"Registered <{0}, {1}> as a type mapping through Unity.",

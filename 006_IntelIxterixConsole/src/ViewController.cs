@@ -37,7 +37,7 @@ namespace Intel.Ixterix.Console
 
 		public void OpenSoftwareUpdateWindow()
 		{
-			var clientWindow = new ClientBackupWindow
+			var clientWindow = new SoftwareUpdateWindow
 				{
 					Owner = Window.GetWindow(mainWindow),
 					WindowStartupLocation = WindowStartupLocation.CenterOwner

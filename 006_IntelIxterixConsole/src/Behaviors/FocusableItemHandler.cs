@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Intel.Ixterix.Common.Wpf;
 using Intel.Ixterix.Console.ViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 namespace Intel.Ixterix.Console.Behaviors
 {
     public static class FocusableItemHandler

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using Intel.Ixterix.Common;
 using Intel.Ixterix.Common.Extensions;
 using Intel.Ixterix.Console.NotificationService;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Intel.Ixterix.Console.Models
 {

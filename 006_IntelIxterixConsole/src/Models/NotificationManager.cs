@@ -13,7 +13,7 @@ namespace Intel.Ixterix.Console.Models
     using Intel.Ixterix.Console.NotificationService;
     using Intel.Ixterix.ConfigurationProviders;
     using Intel.Ixterix.Logging;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// NotificationManager class

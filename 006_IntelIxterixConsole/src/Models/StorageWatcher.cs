@@ -8,7 +8,7 @@ namespace Intel.Ixterix.Console.Models
     using Intel.Ixterix.Common.Extensions;
     using Intel.Ixterix.ConfigurationProviders;
     using Intel.Ixterix.Logging;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// StorageWatcher class

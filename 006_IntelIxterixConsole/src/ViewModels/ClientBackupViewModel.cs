@@ -8,7 +8,7 @@ using Intel.Ixterix.Console.Models;
 using Intel.Ixterix.Console.Views;
 using Intel.Ixterix.Logging;
 using Intel.Ixterix.SoftwareUpdateLib;
-using Microsoft.Practices.Unity;
+using Unity;
 namespace Intel.Ixterix.Console.ViewModels
 {
     public partial class ClientBackupViewModel : ViewModel<ClientBackupViewModel>

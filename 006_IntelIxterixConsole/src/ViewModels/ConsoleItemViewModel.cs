@@ -135,5 +135,32 @@ namespace Intel.Ixterix.Console.ViewModels
         /// Each item type builds its own status text from the plugin information.
         /// </summary>
         protected abstract string GetDescriptionStatus(PluginInfo pluginInformation);
+
+        /// <summary>
+        /// Shows the given model and follows its status changes.
+        /// </summary>
+        public virtual void SetModel(ConsoleItemModel consoleItemModel)
+        {
+            model = consoleItemModel;
+            Name = model.Status.Name;
+            ModelType = model.ModelType;
+            ShowStatus(model.Status);
+            model.StatusChanged += (sender, e) => ShowStatus(e.Status);
+
+            lock (SyncLock)
+            {
+                Items.Add(this);
+            }
+        }
+
+        private void ShowStatus(PluginInfo status)
+        {
+            Description = status.Description;
+            State = GetState(status.Status);
+            StatusDescription = GetDescriptionStatus(status);
+            RaisePropertyChanged("Description");
+            RaisePropertyChanged("State");
+            RaisePropertyChanged("StatusDescription");
+        }
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Intel.Ixterix.Common;
 using Intel.Ixterix.Console.Models;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Intel.Ixterix.Console.ViewModels
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using Intel.Ixterix.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Intel.Ixterix.Console.Views
 {
