@@ -10,7 +10,7 @@ namespace Intel.Ixterix.RstInterop
     using Intel.Ixterix.Common.ManagedWrappers;
     using Intel.Ixterix.ConfigurationProviders;
     using Intel.Ixterix.Logging;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// An Intel RST Device
@@ -153,7 +153,7 @@ namespace Intel.Ixterix.RstInterop
                 // volume has been found.
                 VolumeInformation volumeStatus = this.UpdateVolumeStatus();
 
-                if (volumeStatus.Summary != SummaryValues.Okay)
+                if (volumeStatus.Summary != RaidDevSummary.Normal)
                 {
                     // can't resize if the RAID is in a non "ok" status
                     return false;
@@ -573,7 +573,7 @@ namespace Intel.Ixterix.RstInterop
         private static decimal GetMigrationPercent(VolumeInformation volumeStatus)
         {
             // -1 is the "not migrating" sentinel that MigrationPercent promises callers.
-            if (volumeStatus.MigrationState == MigrationState.NormalState)
+            if (volumeStatus.MigrationState == MigrationState.Normal)
             {
                 return -1;
             }
@@ -646,7 +646,7 @@ namespace Intel.Ixterix.RstInterop
 
             // Check if the array is already broken, in this case a migration would mark part of the 
             // array invalid
-            if (volumeStatus.Summary != SummaryValues.Okay)
+            if (volumeStatus.Summary != RaidDevSummary.Normal)
             {
                 throw new InvalidOperationException("Disk addition not permitted when the volume is in an error state");
             }
@@ -699,7 +699,7 @@ namespace Intel.Ixterix.RstInterop
             // A healthy disk already in another array is freed by deleting that whole volume,
             // because the driver refuses a disk that belongs to any array. This destroys the other
             // volume.
-            if (newDisk.Summary == SummaryValues.Okay && newDisk.ArrayOrdinal != array)
+            if (newDisk.Summary == SummaryValues.ArrayMember && newDisk.ArrayOrdinal != array)
             {
                 // Disk is in some other RAID device  Release it from that device
                 // NOTE:  If the disk is in a RAID device, it cannot be added to another
@@ -994,7 +994,7 @@ namespace Intel.Ixterix.RstInterop
                 throw new InvalidOperationException("Trigger actions are pending, cannot trigger another action");
             }
 
-            if (configInformation.ErrorNumber != ConfigStatus.Success)
+            if (configInformation.ErrorNumber != ConfigStatus.Ok)
             {
                 // A leftover error code is cleared first, so HandleTriggerError reports only the
                 // result of this trigger.
@@ -1040,7 +1040,7 @@ namespace Intel.Ixterix.RstInterop
             // The error field is read back right after the trigger is written, so only errors the
             // driver reports at once are caught.
             ConfigStatus errorNumber = (ConfigStatus)GetField(GroupNumber.Config, 0, FieldId.ConfigErrorNumber);
-            if (errorNumber != ConfigStatus.Success)
+            if (errorNumber != ConfigStatus.Ok)
             {
                 throw new InvalidOperationException("Trigger operation failed: " + errorNumber.ToString());
             }

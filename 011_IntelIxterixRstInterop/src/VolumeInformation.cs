@@ -218,7 +218,7 @@ namespace Intel.Ixterix.RstInterop {
         /// the next '%' in the summary text.
         /// </summary>
         public decimal GetMigrationPercent() {
-            if (MigrationState == MigrationState.MIGR_NONE) {
+            if (MigrationState == MigrationState.Normal) {
                 return -1;
             }
             var summaryText = SummaryText;

@@ -37,7 +37,7 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
         /// Statics, so state tracking is shared across all instances of this service.
         /// </summary>
         private static ProtectedStorageVolumeState lastVolumeState = ProtectedStorageVolumeState.Normal;
-        private static RstVolumeState lastRstVolumeState = RstVolumeState.Normal;
+        private static RaidDevSummary lastRstVolumeState = RaidDevSummary.Normal;
         /// <summary>
         /// Counts Normal readings suppressed right after a degraded migration; more than 3 in a row
         /// lets Normal through.
@@ -295,11 +295,11 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
                 DisplaySerialNumber = identifyData.SerialNumber,
                 Description = diskInfo.Description.Trim(' ', '\0'),
                 PortNumber = (byte)diskInfo.BusId,
-                IsInVolume = (diskInfo.Summary == SummaryValues.Normal),
+                IsInVolume = (diskInfo.Summary == SummaryValues.ArrayMember),
                 Size = diskInfo.TotalSizeInMB,
                 State = ((diskInfo.State & RstInterop.State.DevRedundantDegraded)
                     > RstInterop.State.None)
-                    ? DiskState.Degraded : DiskState.Ok,
+                    ? DiskState.Failed : DiskState.Normal,
                 VolumeId = diskInfo.ArrayOrdinal
 
             };
@@ -468,7 +468,7 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
                         // four such readings are hidden and the old state and percent kept so
                         // clients do not see a false Normal during expansion.
                         if(volumeInformation.Summary == RstInterop.RaidDevSummary.Normal &&
-                            lastRstVolumeState == RstInterop.RaidDevSummary.DegradedMigrating &&
+                            lastRstVolumeState == RstInterop.RaidDevSummary.Rebuilding &&
                             normalStatesSinceMigrationStopped <= 3)
                         {
                             LoggingManager.Logger.LogInformation("Ignored Normal State in effort to hide it during Expand story.");
@@ -623,7 +623,7 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
             ret.MigrationPercent = volumeInfo.GetMigrationPercent();
             ret.RaidLevel = (byte)volumeInfo.RaidLevel;
             ret.Size = volumeInfo.SizeInMB;
-            ret.ProtectedStorageState = DecodeRstVolumeState(volumeInfo.Summary);
+            ret.ProtectedStorageState = DecodeRstVolumeState((RstVolumeState)volumeInfo.Summary);
             ret.DiskIndexes = new List<int>();
             return ret;
         }
