@@ -64,9 +64,7 @@ namespace Intel.Ixterix.Tests.Storage
         [Fact]
         public void AFailedDiskMakesTheVolumeDegradedAndThePluginStatusChange()
         {
-            this.Start();
-            this.source.StatusChanged += (sender, e) => this.callback.Events.Add("Storage " + e.PluginInfo.Status + " " + e.PluginInfo.Description);
-            this.client.Connect();
+            this.StartAndConnect();
 
             this.device.FailDisk(1);
             this.Expect("Volume Degraded");
@@ -77,9 +75,7 @@ namespace Intel.Ixterix.Tests.Storage
         [Fact]
         public void RepairWithDiskOnAFreeDiskStartsTheRebuild()
         {
-            this.Start();
-            this.source.StatusChanged += (sender, e) => this.callback.Events.Add("Storage " + e.PluginInfo.Status + " " + e.PluginInfo.Description);
-            this.client.Connect();
+            this.StartAndConnect();
 
             this.device.FailDisk(1);
             this.device.AddDisk(2);
@@ -115,6 +111,16 @@ namespace Intel.Ixterix.Tests.Storage
         {
             Assert.True(this.source.Start());
             this.client = new DuplexChannelFactory<IProtectedStorageService>(new InstanceContext(this.callback), "ProtectedStorage").CreateChannel();
+        }
+
+        /// <summary>
+        /// Starts the plugin, watches its status and connects the client for callbacks.
+        /// </summary>
+        private void StartAndConnect()
+        {
+            this.Start();
+            this.source.StatusChanged += (sender, e) => this.callback.Events.Add("Storage " + e.PluginInfo.Status + " " + e.PluginInfo.Description);
+            this.client.Connect();
         }
 
         /// <summary>
