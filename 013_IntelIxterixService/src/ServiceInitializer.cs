@@ -10,6 +10,7 @@ namespace Intel.Ixterix.Service
     using Intel.Ixterix.Service.ServiceCore.Interfaces;
     using Intel.Ixterix.ServicePlugins.BririRo;
     using Intel.Ixterix.ServicePlugins.Networking;
+    using Intel.Ixterix.ServicePlugins.ProtectedStorage;
     using Microsoft.Win32;
     using Unity;
 
@@ -50,6 +51,7 @@ namespace Intel.Ixterix.Service
             // Each plugin under its own name, so that ResolveAll<IServicePlugin> finds them all.
             container.RegisterType<IServicePlugin, NetworkingNotificationSource>("Networking");
             container.RegisterType<IServicePlugin, BackupSource>("BririRoBackupPluginV1");
+            Intel.Ixterix.Common.Extensions.UnityContainerExtensions.RegisterSingleton(container, typeof(IServicePlugin), typeof(ProtectedStorageSource), "Storage");
 
             base.OnInitializationComplete();
         }
