@@ -34,6 +34,7 @@ namespace Intel.Ixterix.Tests.Console
             Assert.Equal(400, tile.TotalSpace);
 
             manager.StatusUpdate(new PluginInfo { Name = "Backup", Status = PluginStatus.Error });
+            Assert.Equal(State.Normal, tile.State);
             manager.StatusUpdate(new PluginInfo { Name = "storage", Status = PluginStatus.Warning, Description = "Rebuilding" });
             Assert.Equal(State.Warning, tile.State);
             Assert.Equal("Rebuilding", tile.StatusDescription);
