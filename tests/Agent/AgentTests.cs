@@ -1,3 +1,5 @@
+extern alias agent;
+
 namespace Intel.Ixterix.Tests.Agent
 {
     using System;
@@ -8,7 +10,7 @@ namespace Intel.Ixterix.Tests.Agent
 
     using Intel.Ixterix.Common;
     using Intel.Ixterix.ConfigurationProviders;
-    using Intel.Ixterix.NotificationAgent.Managers;
+    using agent::Intel.Ixterix.NotificationAgent.Managers;
     using Intel.Ixterix.Service;
     using Intel.Ixterix.Service.ServiceCore;
     using Intel.Ixterix.Service.ServiceCore.Interfaces;
@@ -17,7 +19,8 @@ namespace Intel.Ixterix.Tests.Agent
 
     using Xunit;
 
-    using Client = Intel.Ixterix.Console.NotificationService;
+    // The agent links the console's client types; the console is referenced too.
+    using Client = agent::Intel.Ixterix.Console.NotificationService;
 
     /// <summary>
     /// The agent's managers, without a WPF type. Under Mono, disposing a connected agent waits a
