@@ -3,7 +3,11 @@ namespace Intel.Ixterix.Tests
     using System.IO;
     using System.Linq;
 
+    using System;
+
     using Intel.Ixterix.Common;
+    using Intel.Ixterix.Common.Extensions;
+    using Intel.Ixterix.Common.ManagedWrappers;
     using Intel.Ixterix.ConfigurationProviders;
     using Intel.Ixterix.Logging;
 
@@ -53,6 +57,25 @@ namespace Intel.Ixterix.Tests
             var simplified = ByteConverter.SimplifyBytes(bytes);
             Assert.Equal(value, simplified.Value);
             Assert.Equal(extension, simplified.Extension);
+        }
+
+        [Fact]
+        public void DriverHelpersBuildIoctlCodesAndBuffersAndContractRefusesOverflow()
+        {
+            Assert.Equal(0x89FF0004u, DriverHelpers.CreateCode(1));
+            Assert.Equal(new byte[] { 1, 2, 3 }, DriverHelpers.AppendBuffer(new byte[] { 1 }, new byte[] { 2, 3 }));
+            Assert.Equal(65, DriverHelpers.CharToByte('A'));
+            Assert.Equal("Byte overflow", Assert.Throws<InvalidOperationException>(() => DriverHelpers.CharToByte('\u0100')).Message);
+        }
+
+        [Fact]
+        public void RaiseCallsTheSubscribersAndIgnoresAnEventWithNone()
+        {
+            object seen = null;
+            EventHandler<EventArgs> handler = (sender, e) => seen = sender;
+            handler.Raise(this, EventArgs.Empty);
+            ((EventHandler)null).Raise(this, EventArgs.Empty);
+            Assert.Same(this, seen);
         }
     }
 }
