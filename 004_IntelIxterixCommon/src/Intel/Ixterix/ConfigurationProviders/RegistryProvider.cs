@@ -36,11 +36,13 @@ namespace Intel.Ixterix.ConfigurationProviders
         public override void Write(string key, object value)
         {
             this.key.SetValue(key, value);
+            this.key.Flush();
         }
 
         public override void Remove(string key)
         {
             this.key.DeleteValue(key, false);
+            this.key.Flush();
         }
     }
 }
