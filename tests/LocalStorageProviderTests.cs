@@ -2,6 +2,7 @@ namespace Intel.Ixterix.Tests
 {
     using System.Collections.Generic;
     using System.IO;
+    using System.IO.IsolatedStorage;
 
     using Intel.Ixterix.ConfigurationProviders;
 
@@ -41,6 +42,21 @@ namespace Intel.Ixterix.Tests
             Assert.Equal("YWJj==", provider["SystemIdentifier"]);
             Assert.Equal(new List<string> { "00-11-22-AA-BB-CC" }, provider["ServerMacAddressList"]);
             Assert.Equal(new[] { "SystemIdentifier", "ServerMacAddressList" }, provider.Keys);
+        }
+
+        [Fact]
+        public void IsolatedStorageKeepsTheFileInAFolderOfTheStore()
+        {
+            var folder = Path.GetRandomFileName();
+            using (var store = IsolatedStorageFile.GetUserStoreForAssembly())
+            {
+                new IsolatedStorageProvider(store, Path.Combine(folder, "settings.config"))["Count"] = 7;
+
+                Assert.Equal(7, new IsolatedStorageProvider(store, Path.Combine(folder, "settings.config"))["Count"]);
+                Assert.False(Directory.Exists(folder));
+                store.DeleteFile(Path.Combine(folder, "settings.config"));
+                store.DeleteDirectory(folder);
+            }
         }
     }
 }

@@ -49,15 +49,15 @@ namespace Intel.Ixterix.Common
             var arguments = Environment.GetCommandLineArgs();
 
             // Parse out the arguments into option/value groupings
-            var parsedValues = arguments.Select(argument => argument.Split(':'));
+            var parsedValues = arguments.Select(argument => argument.Split(new[] { ':' }, 2));
             
             foreach (var value in parsedValues)
             {
                 try
                 {
                     // The key is everything before the first colon, and TrimStart then strips
-                    // every leading dash. The value is only the part between the first and second
-                    // colon, e.g. --mode:a:b gives "a".
+                    // every leading dash. The value is everything after the first colon, e.g.
+                    // --path:C:\a gives "C:\a".
                     var key = value[0];
                     
                     // Ignore anything that isn't an option

@@ -100,7 +100,7 @@ namespace Intel.Ixterix.Common
         public IEnumerable<string> GetPartitionList(string serialNumber)
         {
             // An empty string is accepted and only matches a disk whose trimmed serial is also
-            // empty.
+            // empty or missing.
             if (serialNumber == null)
             {
                 throw new ArgumentNullException("serialNumber");
@@ -118,7 +118,7 @@ namespace Intel.Ixterix.Common
                     .SelectMany(
                         c => c.partition.GetRelated("Win32_LogicalDisk").Cast<ManagementObject>(),
                         (c, logicalDisk) => new { c, logicalDisk })
-                     .Where(c => c.c.disk.GetPropertyValue("SerialNumber").ToString().Trim(' ', '\0') == serialNumber.Trim(' ', '\0'))
+                     .Where(c => Convert.ToString(c.c.disk.GetPropertyValue("SerialNumber"), CultureInfo.InvariantCulture).Trim(' ', '\0') == serialNumber.Trim(' ', '\0'))
                      .Select(c => (string)c.logicalDisk.GetPropertyValue("DeviceId"));
 
                 // The list is built before the searcher is disposed, because the query runs

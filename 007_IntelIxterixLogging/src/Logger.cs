@@ -101,8 +101,9 @@ namespace Intel.Ixterix.Logging
                     DirectoryInfo di = Directory.CreateDirectory(logDirectory);
                     try
                     {
+                        //Every user may read the logs and add its own; deleting others' logs or changing the rights is left to the owners.
                         DirectorySecurity ds = di.GetAccessControl();
-                        ds.AddAccessRule(new FileSystemAccessRule(everyone, FileSystemRights.FullControl, AccessControlType.Allow));
+                        ds.AddAccessRule(new FileSystemAccessRule(everyone, FileSystemRights.ReadAndExecute | FileSystemRights.Write, AccessControlType.Allow));
                         di.SetAccessControl(ds);
                     }
                     catch (PlatformNotSupportedException)
@@ -143,7 +144,7 @@ namespace Intel.Ixterix.Logging
             string timeSignature = dt.ToString(DateTimeFormat, CultureInfo.InvariantCulture);
             string formattedMessage = String.Format(CultureInfo.InvariantCulture, logMessage, arguments);
             string fileMessage = String.Format(CultureInfo.InvariantCulture, "{0}] {1}", timeSignature, formattedMessage);
-            LogBase(ImmediateString, formattedMessage);
+            LogBase(ImmediateString, "{0}", formattedMessage);
 
             if (!String.IsNullOrEmpty(immediateLogFile))
             {
@@ -202,7 +203,7 @@ namespace Intel.Ixterix.Logging
             {
                 exMessage = ex.ToString();
             }
-            LogBase(ErrorString, logMessage + exMessage);
+            LogBase(ErrorString, "{0}{1}", logMessage, exMessage);
         }
 
         public void LogWarning(string logMessage, params object[] arguments)
@@ -257,7 +258,14 @@ namespace Intel.Ixterix.Logging
                     FileInfo temp = fileInfo[fileIndex];
                     fileInfo[fileIndex] = null;
                     sizeUsed -= temp.Length;
-                    temp.Delete();
+                    try
+                    {
+                        temp.Delete();
+                    }
+                    catch (IOException)
+                    {
+                        //A log still open in another running instance stays until a later truncation.
+                    }
                 }
             }//End If -- log is over the max size allowed.
         }// End Method -- TruncateLogDirectory.
@@ -266,7 +274,7 @@ namespace Intel.Ixterix.Logging
         {
             if (ex != null)
             {
-                LogBase(msgType, ex.ToString());
+                LogBase(msgType, "{0}", ex.ToString());
             }
             else
             {

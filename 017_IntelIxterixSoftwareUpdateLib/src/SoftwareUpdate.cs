@@ -232,6 +232,11 @@ namespace Intel.Ixterix.SoftwareUpdateLib
                             using (var downloadFile = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
                             {
                                 //perform the download
+                                if (webDownloader != null)
+                                {
+                                    webDownloader.Dispose();
+                                }
+
                                 webDownloader = new WebDownload(downloadLocation.OriginalString, downloadFile);
                                 // CancelDownload takes no lock, so it can run while this method
                                 // holds synchLock and waits in JoinDownload. That makes it the
@@ -244,6 +249,9 @@ namespace Intel.Ixterix.SoftwareUpdateLib
                             //check if download was cancelled, if so just skip the rest of this
                             if (webDownloader.DownloadCancelled)
                             {
+                                readyUpdateManifest = null;
+                                readyUpdatePath = null;
+                                File.Delete(fileName);
                                 return false;
                             }
 
@@ -285,6 +293,7 @@ namespace Intel.Ixterix.SoftwareUpdateLib
                         }
                         readyUpdateManifest = null;
                         OnStatusUpdate(SoftwareUpdateStatus.DownloadError, availableUpdateManifest, false);
+                        return false;
                     }
                     catch (Exception e)
                     {
@@ -377,14 +386,11 @@ namespace Intel.Ixterix.SoftwareUpdateLib
                     return false;
                 }
 
-                // With no trusted certificates configured, only the signature itself is checked,
-                // not the chain.
-                if (trustedCertificateData.Count > 0)
+                // The signer must chain to one of the trusted certificates, so with none configured
+                // no package passes.
+                if (!trustVerification.VerifyFileTrustChain(updateFile))
                 {
-                    if (!trustVerification.VerifyFileTrustChain(updateFile))
-                    {
-                        return false;
-                    }
+                    return false;
                 }
                 
                 return true;
@@ -409,6 +415,7 @@ namespace Intel.Ixterix.SoftwareUpdateLib
                     webDownloader.AsyncBeginDownload();
 
                     var result = webDownloader.JoinDownload();
+                    webDownloader.Dispose();
                     if (result != AcquireStatus.Completed)
                     {
                         OnStatusUpdate(new UpdateStatusEventArgs { Status = SoftwareUpdateStatus.ManifestError });

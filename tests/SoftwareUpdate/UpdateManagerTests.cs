@@ -75,22 +75,28 @@ namespace Intel.Ixterix.Tests
                 Assert.Equal("InvalidPackageSignature", Update(package));
         }
 
+        [Fact]
+        public void WithNoTrustedCertificatesASignedPackageIsRefused()
+        {
+            Assert.Equal("InvalidPackageSignature", Update("foreign.exe", new string[0]));
+        }
+
         private string Manifest(string version, string package)
         {
             File.WriteAllText(Path.Combine(Folder, version + ".xml"), "<Manifest><Update ProductName='p' Version='" + version + "' PublishDate='2024-05-01' InstallParameters='/quiet'><Download Language='en' Url='" + url + package + "' /></Update></Manifest>");
             return url + version + ".xml";
         }
 
-        private IUpdateManager Manager(string manifestUrl, string overrideUrl)
+        private IUpdateManager Manager(string manifestUrl, string overrideUrl, string[] certificates = null)
         {
             var manager = new UpdateManager { ManifestUrl = manifestUrl, OverrideUrl = overrideUrl };
-            manager.Initialize("p", new[] { File.ReadAllText(Path.Combine(Folder, "ca.pem")) });
+            manager.Initialize("p", certificates ?? new[] { File.ReadAllText(Path.Combine(Folder, "ca.pem")) });
             return manager;
         }
 
-        private string Update(string package)
+        private string Update(string package, string[] certificates = null)
         {
-            var manager = Manager(Manifest("999.0", package), string.Empty);
+            var manager = Manager(Manifest("999.0", package), string.Empty, certificates);
             var result = new BlockingCollection<string>();
             manager.ShutdownRequested += (sender, e) => result.Add("ShutdownRequested");
             manager.InvalidPackageSignature += (sender, e) => result.Add("InvalidPackageSignature");

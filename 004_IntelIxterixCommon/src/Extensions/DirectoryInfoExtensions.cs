@@ -33,7 +33,10 @@ namespace Intel.Ixterix.Common.Extensions
             ulong freeBytesAvailable, totalNumberOfBytes, totalNumberOfFreeBytes;
 
             // Get the available free space
-            NativeMethods.GetDiskFreeSpaceEx(directory.FullName, out freeBytesAvailable, out totalNumberOfBytes, out totalNumberOfFreeBytes);
+            if (!NativeMethods.GetDiskFreeSpaceEx(directory.FullName, out freeBytesAvailable, out totalNumberOfBytes, out totalNumberOfFreeBytes))
+            {
+                throw new System.ComponentModel.Win32Exception();
+            }
 
             return freeBytesAvailable;
         }

@@ -104,7 +104,7 @@ namespace Intel.Ixterix.Common.ManagedWrappers
         /// <param name="wrapper">The IDriverWrapper instance on which to chain DeviceIOControl.</param>
         /// <param name="function">The function identifier for the IOCTL</param>
         /// <param name="output">The output structure of type T that is returned from the IOCTL</param>
-        /// <returns>Zero is returned for a failure to IOCTL, non-zero for success.</returns>
+        /// <returns>Zero for a successful IOCTL, which fills output; else the driver's error code.</returns>
         public static long DeviceIOControl<T>(this IDriverWrapper wrapper, uint function, out T output)
         {
             if (null == wrapper)
@@ -127,7 +127,7 @@ namespace Intel.Ixterix.Common.ManagedWrappers
         /// <param name="function">The function identifier for the IOCTL</param>
         /// <param name="input">The input object structure that will be serialised out to a byte array</param>
         /// <param name="output">The output structure of type T that is returned from the IOCTL</param>
-        /// <returns>Zero is returned for a failure to IOCTL, non-zero for success.</returns>
+        /// <returns>Zero for a successful IOCTL, which fills output; else the driver's error code.</returns>
         public static long DeviceIOControl<T>(this IDriverWrapper wrapper, uint function, object input, out T output)
         {
             if (null == wrapper)

@@ -115,29 +115,31 @@ namespace Intel.Ixterix.Common.Privileges
                         //first convert token information class into a TOKEN_GROUPS struct
                         int groupCount = Marshal.ReadInt32(hAccessToken);
 
-                        // append storage for 4 Byte TOKEN_GROUPS.GroupCount
-                        ulong adv = (ulong)hAccessToken + (ulong)4;
+                        // The group array follows TOKEN_GROUPS.GroupCount, aligned to a pointer
+                        ulong adv = (ulong)hAccessToken + (ulong)IntPtr.Size;
 
                         // Value of WinBuiltinAdministratorsSid in the WELL_KNOWN_SID_TYPE
                         // enumeration.
                         const int WinBuiltinAdministratorsSid = 26;
+
+                        // SE_GROUP_ENABLED: a deny-only group, as in a filtered token, lacks it.
+                        const uint SeGroupEnabled = 0x00000004;
 
                         for (int i = 0; i < groupCount; i++)
                         {
                             SID_AND_ATTRIBUTES sidAndAttributes =
                                 (SID_AND_ATTRIBUTES)Marshal.PtrToStructure((IntPtr)adv, typeof(SID_AND_ATTRIBUTES));
 
-                            // A match only means the group is in the token. Its attributes are not
-                            // read, so a group that is present but not enabled still counts as
-                            // admin.
-                            if (PrivilegeMethods.IsWellKnownSid(sidAndAttributes.Sid, WinBuiltinAdministratorsSid))
+                            // The group counts only when it is in the token and enabled.
+                            if (PrivilegeMethods.IsWellKnownSid(sidAndAttributes.Sid, WinBuiltinAdministratorsSid)
+                                && (sidAndAttributes.Attributes & SeGroupEnabled) != 0)
                             {
                                 admin = true;
                                 break;
                             }
 
                             // Each step moves by the marshalled size of one entry. For example,
-                            // with 8 byte entries the third entry starts at base + 4 + 16.
+                            // with 16 byte entries the third entry starts at base + 8 + 32.
                             adv += (ulong)Marshal.SizeOf(typeof(SID_AND_ATTRIBUTES));
                         }
                     }
@@ -437,13 +439,13 @@ namespace Intel.Ixterix.Common.Privileges
                         }
                     }
 
-                    this.EnablePrivilege(this.elevatedPrivileges);
+                    bool enabled = this.EnablePrivilege(this.elevatedPrivileges);
 
                     // we only check the first privilege as Windows doesn't return the last one it enabled
                     // https://msdn.microsoft.com/en-us/library/windows/desktop/aa375202(v=vs.85).aspx so 
                     // checking the first privilege should be better than checking the last privilege passed in 
                     // which is the most common use case (passing in a single privilege)
-                    if (HasPrivilege(this.privileges.First()))
+                    if (enabled && HasPrivilege(this.privileges.First()))
                     {
                         this.IsElevated = true;
                     }
@@ -486,9 +488,9 @@ namespace Intel.Ixterix.Common.Privileges
             {
                 if (this.elevatedPrivileges.Count > 0)
                 {
-                    // The true passed here is DisableAllPrivileges, so every privilege in the
-                    // thread token is turned off, not just the listed ones.
-                    return Privilege.SetPrivilege(privilegesList, true);
+                    // Only the listed privileges are turned off: each is passed with attributes 0
+                    // (disabled), and DisableAllPrivileges stays false.
+                    return Privilege.SetPrivilege(privilegesList.Select(p => new LUID_AND_ATTRIBUTES { Luid = p.Luid, Attributes = 0 }).ToList(), false);
                 }
 
                 return true;

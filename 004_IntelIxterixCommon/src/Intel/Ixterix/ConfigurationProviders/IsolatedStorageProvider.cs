@@ -49,10 +49,11 @@ namespace Intel.Ixterix.ConfigurationProviders
             // Ensure the directory exists, if not create it
             var directory = Path.GetDirectoryName(this.FileName);
             // A file name with no directory part yields an empty directory and skips creation.
-            if (!String.IsNullOrEmpty(directory) && !Directory.Exists(directory))
+            if (!String.IsNullOrEmpty(directory) && !this.storage.DirectoryExists(directory))
             {
-                // CreateDirectory creates every missing level of the path.
-                Directory.CreateDirectory(directory);
+                // The directory is made inside the isolated store; CreateDirectory creates every
+                // missing level of the path.
+                this.storage.CreateDirectory(directory);
             }
 
             // Return the stream requested

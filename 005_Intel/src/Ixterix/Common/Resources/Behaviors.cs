@@ -232,7 +232,9 @@ namespace Intel.Ixterix.Common.Resources
 
            IntPtr hwnd = new WindowInteropHelper(window).Handle;
            // The hook re-applies the margins whenever desktop composition is toggled, because the
-           // extension is dropped when composition changes.
+           // extension is dropped when composition changes. It is removed first, so each window
+           // keeps one hook however often this runs.
+           HwndSource.FromHwnd(hwnd).RemoveHook(CompositionChangedHandler);
            HwndSource.FromHwnd(hwnd).AddHook(CompositionChangedHandler);
        }
 
@@ -484,9 +486,9 @@ namespace Intel.Ixterix.Common.Resources
            // NOTE: http://msdn.microsoft.com/en-gb/library/ms646360(VS.85).aspx
            if (msg == (int)WindowMessages.WM_SYSCOMMAND)
            {
-               // Only the exact values are compared. The low four bits of the system command are
-               // not masked off, so a command that sets any of them does not match.
-               int cmdID = wParam.ToInt32();
+               // The low four bits of the system command are used by the system, so they are
+               // masked off before comparing (a title bar double-click sets them).
+               int cmdID = wParam.ToInt32() & 0xFFF0;
                if (cmdID == (int)WindowMessages.SC_MINIMIZE)
                {
                    var window1 = (Window)HwndSource.FromHwnd(hwnd).RootVisual;

@@ -164,7 +164,7 @@ namespace Intel.Ixterix.Common.Resources
         {
             IList<ButtonItem> buttonItems = new List<ButtonItem>();
 
-            // Error gets OK only; Question and every other type get Yes and No.
+            // Question gets Yes and No; Error and every other type get OK only.
             switch (notificationType)
             {
                 case NotificationType.Error:
@@ -177,8 +177,7 @@ namespace Intel.Ixterix.Common.Resources
                     break;
 
                 default:
-                    buttonItems.Add(ButtonItem.YesButtonItem);
-                    buttonItems.Add(ButtonItem.NoButtonItem);
+                    buttonItems.Add(ButtonItem.OkButtonItem);
                     break;
             }
 

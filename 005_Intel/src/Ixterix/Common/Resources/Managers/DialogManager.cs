@@ -57,9 +57,9 @@ namespace Intel.Ixterix.Common.Resources.Managers
                 var applicationMainWindow = Application.Current.MainWindow;
 
                 window.Title = ViewModelHelper.GetApplicationResource("NotificationWindow_WindowTitle");
-                // An owner is set only when the main window is loaded; otherwise the dialog has no
-                // owner. A null MainWindow here would throw.
-                window.Owner = applicationMainWindow.IsLoaded ? applicationMainWindow : null;
+                // An owner is set only when the main window exists and is loaded; otherwise the
+                // dialog has no owner.
+                window.Owner = applicationMainWindow != null && applicationMainWindow.IsLoaded ? applicationMainWindow : null;
                 // retVal is written inside the dispatcher call, and Invoke returns only after that
                 // call finishes.
                 retVal = window.ShowDialog(title, text, notificationType);
@@ -88,7 +88,7 @@ namespace Intel.Ixterix.Common.Resources.Managers
                 var applicationMainWindow = Application.Current.MainWindow;
 
                 window.Title = ViewModelHelper.GetApplicationResource("NotificationWindow_WindowTitle");
-                window.Owner = applicationMainWindow.IsLoaded ? applicationMainWindow : null;
+                window.Owner = applicationMainWindow != null && applicationMainWindow.IsLoaded ? applicationMainWindow : null;
                 // The button items are passed unchanged, so an empty array shows a dialog that can
                 // only be closed with its own close button.
                 retVal = window.ShowDialog(title, text, notificationType, buttonItems);
