@@ -33,7 +33,9 @@ namespace Intel.Ixterix.Console
 		private void AppDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
 		{
 			LoggingManager.Logger.LogError(e.Exception);
-			// Every unhandled UI exception ends the process with exit code -1 after it is logged.
+			// Every unhandled UI exception ends the process with exit code -1 after it is logged;
+			// marked handled, so WPF does not also treat it as unhandled.
+			e.Handled = true;
 			Shutdown(-1);
 		}
 
@@ -85,6 +87,10 @@ namespace Intel.Ixterix.Console
 							LoggingManager.Logger.LogError(toe);
 							Current.Dispatcher.Invoke(new Action(() => Current.Shutdown(-1)));
 							return;
+						}
+						finally
+						{
+							scInitService.Dispose();
 						}
 					}
 

@@ -157,7 +157,12 @@ namespace Intel.Ixterix.Console
 		public override void Shutdown()
 		{
 			// Shutdown runs before Dispose. The cast fails if INotificationManager is registered
-			// as any other type.
+			// as any other type; it is not registered when startup ended before Initialize did.
+			if (!ServiceLocator.Current.IsRegistered<INotificationManager>())
+			{
+				return;
+			}
+
 			var nm = (NotificationManager)ServiceLocator.Current.Resolve<INotificationManager>();
 			nm.Shutdown();
 			nm.Dispose();

@@ -133,9 +133,9 @@ namespace Intel.Ixterix.RstInterop
             {
                 int result;
                 result = HeaderLength.GetHashCode();
-                // Hashes the decoded signature string, so headers with equal field values hash
-                // alike.
-                result = ((int)result * 397) ^ (Signature != null ? Signature.GetHashCode() : 0);
+                // Hashes the decoded signature without its NUL padding, so headers whose marshalled
+                // bytes are equal hash alike.
+                result = ((int)result * 397) ^ (Signature != null ? Signature.TrimEnd('\0').GetHashCode() : 0);
                 result = ((int)result * 397) ^ Timeout.GetHashCode();
                 result = ((int)result * 397) ^ ControlCode.GetHashCode();
                 result = ((int)result * 397) ^ ReturnCode.GetHashCode();

@@ -55,8 +55,8 @@ namespace Intel.Ixterix.RstInterop {
                 serialNumber = Encoding.ASCII.GetBytes(value.PadRight(16,'\0').Substring(0,16));
             }
             // Trailing NUL padding is kept in the returned string, so "AB" set here reads back as
-            // "AB" plus 14 NULs.
-            get { return Encoding.ASCII.GetString(serialNumber); }
+            // "AB" plus 14 NULs; a value never set reads as 16 NULs, as it is marshalled.
+            get { return Encoding.ASCII.GetString(serialNumber ?? new byte[16]); }
         }
         public uint TargetId {
             get { return targetId; }
@@ -92,7 +92,7 @@ namespace Intel.Ixterix.RstInterop {
                 // Same rule as the serial number, with a fixed length of 32 bytes.
                 summaryText = Encoding.ASCII.GetBytes(value.PadRight(32, '\0').Substring(0, 32));
             }
-            get { return Encoding.ASCII.GetString(summaryText); }
+            get { return Encoding.ASCII.GetString(summaryText ?? new byte[32]); }
         }
         public MapState MapState {
             get { return mapState; }

@@ -117,14 +117,14 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
             }
             try
             {
-                // Same channel may be added twice if a client calls Connect again; it then
-                // receives each event twice.
+                // A client that calls Connect again on the same channel stays registered once.
                 IProtectedStorageServiceCallback client = OperationContext.Current.GetCallbackChannel<IProtectedStorageServiceCallback>();
                 if (client != null)
                 {
                     lock (Clients)
                     {
-                        Clients.Add(client);
+                        if (!Clients.Contains(client))
+                            Clients.Add(client);
                     } //lock
                 } //if
 
@@ -148,15 +148,14 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
             try
             {
                 IProtectedStorageServiceCallback callback = OperationContext.Current.GetCallbackChannel<IProtectedStorageServiceCallback>();
-                // Checked outside the lock, so a concurrent removal can make this test stale;
-                // Remove then simply finds nothing.
-                if (Clients.Contains(callback))
+                // Checked under the lock, so no other thread changes the list meanwhile.
+                lock (Clients)
                 {
-                    lock (Clients)
+                    if (Clients.Contains(callback))
                     {
                         RemoveCallback(callback);
-                    } //lock
-                } //if
+                    } //if
+                } //lock
             }
             catch (Exception exc)
             {
@@ -322,12 +321,18 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
             //Some client side data pre-processing..  left over
             Volume volume = CreateVolume(volumeInformation);
 
-            //Update the resolution values so we are better aware
-            //of the percentage
-            AddMigrationToQueue(volume);
+            // Under SyncLocker, as the monitor thread's UpdateVolumeInformation changes the same
+            // migration history.
+            lock (SyncLocker)
+            {
+                //Update the resolution values so we are better aware
+                //of the percentage
+                AddMigrationToQueue(volume);
 
-            //Calculate the time remaining as the last step
-            volume.TimeRemaining = GetTimeRemaining();
+                //Calculate the time remaining as the last step
+                volume.TimeRemaining = GetTimeRemaining();
+            }
+
             // Indices in DiskIndexes refer to this list after unknown disks were removed, not to
             // the raw RST list.
             List<Disk> filledDisks = new List<Disk>();
@@ -414,9 +419,8 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
         /// <param name="callback"></param>
         private static void RemoveCallback(IProtectedStorageServiceCallback callback)
         {
-            // Takes SyncLocker while callers such as Connect take the Clients lock, so Add and
-            // Remove are guarded by different locks.
-            lock (SyncLocker)
+            // Takes the Clients lock, as Connect does, so Add and Remove never run at once.
+            lock (Clients)
             {
                 Clients.Remove(callback);
             } //lock
@@ -721,6 +725,12 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
 
             TimeSpan migrationDuration = lastMigrationPercent.Time - oldMigrationPercent.Time;
 
+            // No progress across the window gives no speed to estimate from.
+            if (lastMigrationPercent.Value == oldMigrationPercent.Value)
+            {
+                return TimeSpan.Zero;
+            }
+
             //Assume a linear velocity.
             double unitsPerSecondPerPercent;
             // Milliseconds per percent across the window. Example: 10% to 14% over 400000 ms gives
@@ -734,8 +744,7 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
             // With the example, at 14% there is 86% left, so 86 × 100000 ms is about 2.4 hours.
             double percentRemaining = (100 - (double)lastMigrationPercent.Value);
 
-            // Cast to int caps the estimate near 24.8 days; larger products overflow. Equal oldest
-            // and newest percent gives an infinite quotient before the cast.
+            // Cast to int caps the estimate near 24.8 days; larger products overflow.
             return TimeSpan.FromMilliseconds((int)(percentRemaining * unitsPerSecondPerPercent));
         }
 

@@ -53,6 +53,17 @@ namespace Intel.Ixterix.Tests.Console
         }
 
         [Fact]
+        public void AFolderNotYetMadeIsMadeForTheInstallAndAUserFileThereIsKeptByTheCheck()
+        {
+            string target = Path.Combine(this.folder, "usb");
+            Assert.True(this.model.InstallToDirectory(target));
+
+            File.WriteAllText(Path.Combine(target, "test.txt"), "mine");
+            Assert.Equal(CanUseDirectoryResponse.Yes, this.model.CanUseDirectory(target));
+            Assert.Equal("mine", File.ReadAllText(Path.Combine(target, "test.txt")));
+        }
+
+        [Fact]
         public void AFolderThatCannotBeMadeHasNoWritePermission()
         {
             Assert.Equal(CanUseDirectoryResponse.NoWritePermission, this.model.CanUseDirectory(Path.Combine(this.folder, "setup", "setup.exe", "usb")));

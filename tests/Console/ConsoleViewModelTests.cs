@@ -42,6 +42,27 @@ namespace Intel.Ixterix.Tests.Console
         }
 
         [Fact]
+        public void LockedFocusStaysAndFocusChangesAreAnnounced()
+        {
+            var tile = new NetworkViewModel();
+            var changed = new List<string>();
+            tile.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            tile.HasFocus = true;
+            Assert.Equal(new[] { "HasFocus" }, changed);
+
+            tile.IsFocusLocked = true;
+            try
+            {
+                tile.HasFocus = null;
+                Assert.True(tile.HasFocus);
+            }
+            finally
+            {
+                tile.IsFocusLocked = false;
+            }
+        }
+
+        [Fact]
         public void UpdateViewModelFollowsTheManifest()
         {
             string manifest = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

@@ -9,6 +9,7 @@ namespace Intel.Ixterix.Tests.Storage
     using Intel.Ixterix.Common;
     using Intel.Ixterix.Common.ManagedWrappers;
     using Intel.Ixterix.ConfigurationProviders;
+    using Intel.Ixterix.RstInterop;
     using Intel.Ixterix.ServicePlugins.ProtectedStorage;
 
     using RstDevice;
@@ -92,6 +93,26 @@ namespace Intel.Ixterix.Tests.Storage
             this.device.SetMigrationPercent(100);
             this.Expect("Volume Normal");
             this.Expect("Storage Ok Normal");
+        }
+
+        [Fact]
+        public void AMigrationThatDoesNotMoveHasNoTimeRemaining()
+        {
+            Assert.True(this.source.Start());
+            this.device.SetMigrationPercent(40);
+            var service = new ProtectedStorageService { ProtectedStorageSource = this.source };
+            for (int i = 0; i < 5; i++)
+            {
+                service.GetInformation();
+            }
+
+            Assert.Equal(TimeSpan.Zero, service.GetInformation().Volume.TimeRemaining);
+        }
+
+        [Fact]
+        public void AVolumeNeverReadHashesAsAnEmptyOne()
+        {
+            Assert.Equal(new VolumeInformation { SerialNumber = string.Empty, SummaryText = string.Empty }.GetHashCode(), new VolumeInformation().GetHashCode());
         }
 
         [Fact]

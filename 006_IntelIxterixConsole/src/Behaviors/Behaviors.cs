@@ -62,19 +62,21 @@ namespace Intel.Ixterix.Console.Behaviors
 
             try
             {
-                // This subscribes again on every click and never unsubscribes, so after several
-                // clicks one exit report runs the restore once per click.
+                // Removed before adding, so one exit report runs the restore once however often
+                // the button was clicked.
+                BririRoHelper.BririroExited -= BririRoExitedEvent;
                 BririRoHelper.BririroExited += BririRoExitedEvent;
 
                 // The command is called with a null parameter, so CanExecute and Execute must
                 // accept null.
-                if (command.CanExecute(null))
-                    command.Execute(null);
+                if (!command.CanExecute(null))
+                    return;
+
+                command.Execute(null);
 
                 var win = Window.GetWindow(button);
 
-                // The window is minimized even when CanExecute returned false and nothing was
-                // launched.
+                // The window is minimized only when the command ran.
                 if (win != null)
                     win.MinimizeWindow();
             }

@@ -96,7 +96,7 @@ namespace Intel.Ixterix.Console.Behaviors
                 return;
 
             // Create a new ScaleTransform with Center property set to the center of the component being animated
-            var transform = new ScaleTransform(0, 0, fe.Width/2, fe.Height/2);
+            var transform = new ScaleTransform(0, 0, fe.ActualWidth/2, fe.ActualHeight/2);
                 
             // Update the render transform of the component being animated
             fe.RenderTransform = transform;

@@ -63,6 +63,7 @@ namespace Intel.Ixterix.Console.Models
             // The archive goes directly into the target directory; FileMode.Create replaces an
             // archive of the same name.
             string archive = Path.Combine(targetDirectory, BririRoArchiveFileName);
+            Directory.CreateDirectory(targetDirectory);
 
             using (Package packageFile = Package.Open(archive, FileMode.Create))
             {
@@ -141,8 +142,8 @@ namespace Intel.Ixterix.Console.Models
                 }
             }
 
-            // Sum of the lengths of the files directly in the two source directories, e.g. 10 MB,
-            // 20 MB and 30 MB give 60 MB.
+            // Sum of the lengths of the files in the two source directories and their
+            // subdirectories, e.g. 10 MB, 20 MB and 30 MB give 60 MB.
             ulong requiredspace = this.CalculateRequiredSpace();
 
             return CanUseDirectory(directoryToUse, requiredspace);
@@ -193,8 +194,8 @@ namespace Intel.Ixterix.Console.Models
         /// <returns>Whether we can use a specific directory</returns>
         private CanUseDirectoryResponse CanUseDirectory(DirectoryInfo directoryInfo, ulong requiredspace)
         {
-            // Attempt to create a file in that directory.
-            var testFile = new FileInfo(Path.Combine(directoryInfo.FullName, "test.txt"));
+            // Attempt to create a file in that directory, under a name no user file has.
+            var testFile = new FileInfo(Path.Combine(directoryInfo.FullName, Path.GetRandomFileName()));
 
             try
             {
@@ -232,10 +233,10 @@ namespace Intel.Ixterix.Console.Models
             var files = new List<FileInfo>();
 
             var uncompressedDir = new DirectoryInfo(this.uncompressedDirectory);
-            files.AddRange(uncompressedDir.GetFiles());
+            files.AddRange(uncompressedDir.GetFiles("*", System.IO.SearchOption.AllDirectories));
 
             var compressedDir = new DirectoryInfo(this.compressedDirectory);
-            files.AddRange(compressedDir.GetFiles());
+            files.AddRange(compressedDir.GetFiles("*", System.IO.SearchOption.AllDirectories));
 
             return this.CalculateRequiredSpace(files);
         }

@@ -125,6 +125,7 @@ namespace Intel.Ixterix.Console.Models
             // Drives are already cleared, so a null or empty name leaves nothing watched.
             if (string.IsNullOrEmpty(volumeName))
             {
+                this.timer.Stop();
                 return;
             }
 

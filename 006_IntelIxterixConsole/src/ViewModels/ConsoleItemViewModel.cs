@@ -78,7 +78,14 @@ namespace Intel.Ixterix.Console.ViewModels
             }
             set
             {
+                // While focus is locked the item keeps its focus state.
+                if (isFocusLocked)
+                {
+                    return;
+                }
+
                 hasFocus = value;
+                RaisePropertyChanged("HasFocus");
             }
         }
 
