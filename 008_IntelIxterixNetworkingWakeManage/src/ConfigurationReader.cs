@@ -63,6 +63,7 @@ namespace Intel.Ixterix.Networking.WakeManager
                 throw new ArgumentException("File is not present", "filePath");
             }
 
+            this.isInitialized = false;
             this.serverMacs = new List<byte[]>();
             this.reader = new LocalStorageProvider(filePath);
 
@@ -133,8 +134,8 @@ namespace Intel.Ixterix.Networking.WakeManager
                 throw new ArgumentException("File specified does not contain System Identifier", "filePath");
             }
 
-            // Set only after every check has passed, so a failed call leaves the getters throwing.
-            // A failure after a successful earlier call still leaves the earlier state readable.
+            // Set only after every check has passed, so a failed call leaves the getters throwing,
+            // also after a successful earlier call.
             this.isInitialized = true;
         }
 

@@ -137,8 +137,14 @@ namespace Intel.Ixterix.Networking.WakeManager
                 // Both EndInvoke calls must finish before the using block disposes the event the
                 // delegates wait on. They also rethrow any exception raised inside either
                 // delegate.
-                listenAction.EndInvoke(iar2);
-                wakeAction.EndInvoke(iar1);
+                try
+                {
+                    listenAction.EndInvoke(iar2);
+                }
+                finally
+                {
+                    wakeAction.EndInvoke(iar1);
+                }
 
                 // The event is read again rather than tracked in a flag, because only the listener
                 // sets it.

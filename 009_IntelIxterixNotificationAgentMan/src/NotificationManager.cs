@@ -264,6 +264,7 @@ namespace Intel.Ixterix.NotificationAgent.Managers
 
                 Process p = Process.Start(appStart);
                 LoggingManager.Logger.LogInformation("[{0}] Started '{1}' with command line args '{2}' (pid={3})", "NotificationManager", appStart.FileName, appStart.Arguments, p.Id);
+                p.Dispose();
             }
             catch (Exception ex)
             {
@@ -306,7 +307,12 @@ namespace Intel.Ixterix.NotificationAgent.Managers
 
                 if (this.serviceManager != null)
                 {
-                    ((ServiceManager)this.serviceManager).Dispose();
+                    var disposable = this.serviceManager as IDisposable;
+                    if (disposable != null)
+                    {
+                        disposable.Dispose();
+                    }
+
                     this.serviceManager = null;
                 }
             }

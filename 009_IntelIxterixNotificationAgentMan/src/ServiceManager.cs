@@ -51,6 +51,12 @@ namespace Intel.Ixterix.NotificationAgent.Managers
             {
                 try
                 {
+                    // A client whose channel faulted or closed is released before it is replaced.
+                    if (this.client != null)
+                    {
+                        this.client.Abort();
+                    }
+
                     LoggingManager.Logger.LogInformation("[{0}] TryOpenClient(...)", "ServiceManager");
                     this.client = this.TryOpenClient();
                     if (this.client == null)
@@ -135,6 +141,8 @@ namespace Intel.Ixterix.NotificationAgent.Managers
                 catch (Exception ex)
                 {
                     LoggingManager.Logger.LogError(ex);
+                    this.client.Abort();
+                    this.client = null;
                 }
             }
         }

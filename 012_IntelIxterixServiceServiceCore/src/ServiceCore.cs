@@ -85,7 +85,10 @@ namespace Intel.Ixterix.Service.ServiceCore
                 try
                 {
                     // Handlers are attached before Start so that status changes and notifications
-                    // raised while the plugin is starting are forwarded to clients.
+                    // raised while the plugin is starting are forwarded to clients. They are
+                    // removed first, so a plugin started again is not subscribed twice.
+                    plugin.StatusChanged -= this.PluginStatusChanged;
+                    plugin.Notification -= this.PluginNotification;
                     plugin.StatusChanged += this.PluginStatusChanged;
                     plugin.Notification += this.PluginNotification;
                     if (plugin.Start())

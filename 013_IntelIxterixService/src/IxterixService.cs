@@ -34,8 +34,9 @@ namespace Intel.Ixterix.Service
             catch (Exception ex)
             {
                 LoggingManager.Logger.LogError(ex);
-                // Clearing the field makes OnStop skip Stop and Dispose on a core that failed to
-                // start; the rethrow reports the start failure to the host.
+                // The plugins already started are stopped; clearing the field then makes OnStop
+                // skip the core that failed to start, and the rethrow reports the failure.
+                service.Abort();
                 this.service = null;
                 throw;
             }

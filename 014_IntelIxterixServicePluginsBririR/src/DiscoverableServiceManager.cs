@@ -84,7 +84,7 @@ namespace Intel.Ixterix.ServicePlugins.BririRo
                         this.Host = null;
                     }
 
-                    LoggingManager.Logger.LogError(e, string.Format(CultureInfo.InvariantCulture, "[{0}] Exception occured while trying to open service host on '{1}'", this.GetType().Name, this.ServiceHostUri));
+                    LoggingManager.Logger.LogError(e, string.Format(CultureInfo.InvariantCulture, "[{0}] Exception occured while trying to open service host on '{1}'", this.GetType().Name, uriStr));
                     // Update the port number
                     uriPort = rng.Next(49152, 65535);
                     totalTries -= 1;

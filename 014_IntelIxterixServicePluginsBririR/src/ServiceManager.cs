@@ -148,11 +148,16 @@ namespace Intel.Ixterix.ServicePlugins.BririRo
                         this.host = null;
                     }
 
-                    LoggingManager.Logger.LogError(e, string.Format(CultureInfo.InvariantCulture, "[{0}] Exception occured while trying to open service host on '{1}'", this.GetType().Name, this.ServiceHostUri));
+                    LoggingManager.Logger.LogError(e, string.Format(CultureInfo.InvariantCulture, "[{0}] Exception occured while trying to open service host on '{1}'", this.GetType().Name, uriStr));
                     // Update the port number
                     uriPort = rng.Next(49152, 65535);
                     totalTries -= 1;
                 };
+            }
+
+            if (this.host == null)
+            {
+                throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "[{0}] No service host could be opened", this.GetType().Name));
             }
 
             return this.Service;

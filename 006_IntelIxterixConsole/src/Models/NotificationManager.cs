@@ -1,6 +1,7 @@
 namespace Intel.Ixterix.Console.Models
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
@@ -57,7 +58,7 @@ namespace Intel.Ixterix.Console.Models
         public NotificationManager()
         {
             this.isDisposed = false;
-            this.currentStatus = new Dictionary<string, PluginInfo>();
+            this.currentStatus = new ConcurrentDictionary<string, PluginInfo>();
             this.sourcesLookup = new Dictionary<string, ConsoleItemModel>();
             this.sourcesStatusLookup = new Dictionary<string, StatusChangedEventArgs>();
 
@@ -277,7 +278,8 @@ namespace Intel.Ixterix.Console.Models
                         }
 
                         // Start a new proxy connection after trying fix the problem from a root process with more privilege.
-                        proxy.Close();
+                        // The failed channel is faulted, so it is aborted rather than closed.
+                        proxy.Abort();
                         // Cleared so the finally block does not close this proxy again if the new
                         // one cannot be created.
                         proxy = null;
@@ -306,7 +308,15 @@ namespace Intel.Ixterix.Console.Models
             {
                 if (proxy != null)
                 {
-                    proxy.Close();
+                    try
+                    {
+                        proxy.Close();
+                    }
+                    catch (Exception)
+                    {
+                        // A channel that failed cannot be closed, only aborted.
+                        proxy.Abort();
+                    }
                 }
             }
 
@@ -407,6 +417,11 @@ namespace Intel.Ixterix.Console.Models
                     catch (Exception exception)
                     {
                         LoggingManager.Logger.LogError(exception, "Exception caught while trying to subscribe to change notifications from the HomeHub service");
+                        if (this.service != null)
+                        {
+                            this.service.Abort();
+                        }
+
                         // Left null on failure so the next keep-alive tick sees the service as
                         // unavailable and retries.
                         this.service = null;
@@ -445,6 +460,7 @@ namespace Intel.Ixterix.Console.Models
                 catch (Exception exception)
                 {
                     LoggingManager.Logger.LogError(exception);
+                    this.service.Abort();
                 }
 
                 // Cleared whether or not unsubscribe and close succeeded.
