@@ -37,15 +37,15 @@ namespace SelveTra
             session.Log("CA DecompressZip: ZipSourceFile: {0}", zipSourceFile);
             session.Log("CA DecompressZip: ZipDestinationDirectory: {0}", zipDestinationDirectory);
 
-            string l = string.Empty;
+            string charCodes = string.Empty;
             // Logs each character code followed by a space, so hidden or odd characters in the
             // path show up; "C:\" gives "67 58 92 ".
             for (int i = 0; i < zipSourceFile.Length; i++)
             {
-                l = l + (int)zipSourceFile[i];
-                l += " ";
+                charCodes = charCodes + (int)zipSourceFile[i];
+                charCodes += " ";
             }
-            session.Log("CA DecompressZip: Int Vals: --{0}--", l);
+            session.Log("CA DecompressZip: Int Vals: --{0}--", charCodes);
 
             FileInfo file = new FileInfo(zipSourceFile);
             string fileName = file.Name;
