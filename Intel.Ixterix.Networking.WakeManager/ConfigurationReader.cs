@@ -94,24 +94,24 @@ namespace Intel.Ixterix.Networking.WakeManager
                 if (Regex.IsMatch(mac, FormatOfMacAddress))
                 {
                     byte[] macBytes = new byte[LengthOfBinaryMac];
-                    int bytesCompleted = 0;
-                    int bytesInBytes = 0;
+                    int charIndex = 0;
+                    int byteIndex = 0;
                     // Walks the 17-character text two hex digits at a time and skips single
                     // dashes, so "00-11-22-AA-BB-CC" fills bytes 0x00, 0x11, 0x22, 0xAA, 0xBB and
                     // 0xCC in order. The regex match above guarantees every Substring call sees
                     // two hex digits.
-                    while (bytesCompleted < mac.Length - 1 && bytesInBytes < macBytes.Length)
+                    while (charIndex < mac.Length - 1 && byteIndex < macBytes.Length)
                     {
-                        if (mac[bytesCompleted] != '-')
+                        if (mac[charIndex] != '-')
                         {
-                            macBytes[bytesInBytes] = Convert.ToByte(mac.Substring(bytesCompleted, 2), 16);
-                            bytesInBytes++;
-                            bytesCompleted += 2;
+                            macBytes[byteIndex] = Convert.ToByte(mac.Substring(charIndex, 2), 16);
+                            byteIndex++;
+                            charIndex += 2;
                         }
                         else
                         {
                             ////skip '-'s
-                            bytesCompleted += 1;
+                            charIndex += 1;
                         }
                     }
 

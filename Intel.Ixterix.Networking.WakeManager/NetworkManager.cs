@@ -55,7 +55,7 @@ namespace Intel.Ixterix.Networking.WakeManager
                 ////             */
 
                 byte[] magicPacket = new byte[(1 + 16) * MacAddressLength];
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < MacAddressLength; i++)
                 {
                     magicPacket[i] = 0xFF;
                 }

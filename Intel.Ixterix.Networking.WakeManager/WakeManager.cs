@@ -92,11 +92,11 @@ namespace Intel.Ixterix.Networking.WakeManager
                 // time, a change to the system clock during the call moves it.
                 DateTime timeoutTime = DateTime.Now.AddMilliseconds(timeout.TotalMilliseconds);
 
-                Action<List<byte[]>> wakeAction = (b) =>
+                Action<List<byte[]>> wakeAction = (macAddresses) =>
                     {
                         do
                         {
-                            this.NetworkManager.WakeRemoteMachine(b);
+                            this.NetworkManager.WakeRemoteMachine(macAddresses);
                         } 
                         // Sends at least once, even when the timeout is zero. After that it waits
                         // up to 100 ms per round, and stops as soon as the listener signals the
@@ -131,19 +131,19 @@ namespace Intel.Ixterix.Networking.WakeManager
 
                 // Sending and listening run at the same time on thread-pool delegates, so wake
                 // packets keep going out while discovery is blocked.
-                IAsyncResult iar1 = wakeAction.BeginInvoke(this.serverMacs, null, null);
-                IAsyncResult iar2 = listenAction.BeginInvoke(this.systemId, null, null);
+                IAsyncResult wakeResult = wakeAction.BeginInvoke(this.serverMacs, null, null);
+                IAsyncResult listenResult = listenAction.BeginInvoke(this.systemId, null, null);
 
                 // Both EndInvoke calls must finish before the using block disposes the event the
                 // delegates wait on. They also rethrow any exception raised inside either
                 // delegate.
                 try
                 {
-                    listenAction.EndInvoke(iar2);
+                    listenAction.EndInvoke(listenResult);
                 }
                 finally
                 {
-                    wakeAction.EndInvoke(iar1);
+                    wakeAction.EndInvoke(wakeResult);
                 }
 
                 // The event is read again rather than tracked in a flag, because only the listener
