@@ -51,14 +51,14 @@ namespace Intel.Ixterix.Common
             // Parse out the arguments into option/value groupings
             var parsedValues = arguments.Select(argument => argument.Split(new[] { ':' }, 2));
             
-            foreach (var value in parsedValues)
+            foreach (var option in parsedValues)
             {
                 try
                 {
                     // The key is everything before the first colon, and TrimStart then strips
                     // every leading dash. The value is everything after the first colon, e.g.
                     // --path:C:\a gives "C:\a".
-                    var key = value[0];
+                    var key = option[0];
                     
                     // Ignore anything that isn't an option
                     if (!key.StartsWith("--", StringComparison.OrdinalIgnoreCase))
@@ -70,7 +70,7 @@ namespace Intel.Ixterix.Common
                     key = key.TrimStart('-');
                     
                     // If there is no value specified, then assume it was a special case switch (i.e. '--debug')
-                    dictionary.Add(key, (1 == value.Length) ? "enabled" : value[1]);
+                    dictionary.Add(key, (1 == option.Length) ? "enabled" : option[1]);
                 }
                 catch (Exception ex)
                 {

@@ -67,7 +67,7 @@ namespace Intel.Ixterix.Common
                 var disksEnumeration =
                     controllers.SelectMany(controller => controller.GetRelated("Win32_PnPEntity").Cast<ManagementObject>())
                     .SelectMany(entity => entity.GetRelated("Win32_DiskDrive").Cast<ManagementObject>(), (entity, disk) => new { entity, disk })
-                    .Select(c => c.disk.GetPropertyValue("SerialNumber").ToString());
+                    .Select(pair => pair.disk.GetPropertyValue("SerialNumber").ToString());
 
                 // The WMI walk runs here, once, before any serial is added, so an exception while
                 // reading one disk leaves the list empty rather than partly filled.
@@ -116,10 +116,10 @@ namespace Intel.Ixterix.Common
                         disk => disk.GetRelated("Win32_DiskPartition").Cast<ManagementObject>(),
                         (disk, partition) => new { disk, partition })
                     .SelectMany(
-                        c => c.partition.GetRelated("Win32_LogicalDisk").Cast<ManagementObject>(),
-                        (c, logicalDisk) => new { c, logicalDisk })
-                     .Where(c => Convert.ToString(c.c.disk.GetPropertyValue("SerialNumber"), CultureInfo.InvariantCulture).Trim(' ', '\0') == serialNumber.Trim(' ', '\0'))
-                     .Select(c => (string)c.logicalDisk.GetPropertyValue("DeviceId"));
+                        diskPartition => diskPartition.partition.GetRelated("Win32_LogicalDisk").Cast<ManagementObject>(),
+                        (diskPartition, logicalDisk) => new { diskPartition, logicalDisk })
+                     .Where(volume => Convert.ToString(volume.diskPartition.disk.GetPropertyValue("SerialNumber"), CultureInfo.InvariantCulture).Trim(' ', '\0') == serialNumber.Trim(' ', '\0'))
+                     .Select(volume => (string)volume.logicalDisk.GetPropertyValue("DeviceId"));
 
                 // The list is built before the searcher is disposed, because the query runs
                 // lazily.

@@ -83,17 +83,13 @@ namespace Intel.Ixterix.Common.ManagedWrappers
                 throw new ArgumentNullException("returnBuffer");
             }
 
-            long result = 0L;
-            
             uint inputSize = (uint)(null == input ? 0 : Marshal.SizeOf(input));
             uint bytesReturned = 0;
             
             byte[] inputBuffer = null == input ? new byte[0] : StructSerializer.RawSerialize(input);
             uint outputSize = (uint)(null == returnBuffer ? 0 : returnBuffer.Length);
 
-            result = wrapper.DeviceIOControl(function, inputBuffer, inputSize, ref returnBuffer, outputSize, ref bytesReturned, IntPtr.Zero);
-
-            return result;
+            return wrapper.DeviceIOControl(function, inputBuffer, inputSize, ref returnBuffer, outputSize, ref bytesReturned, IntPtr.Zero);
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace Intel.Ixterix.Common.Privileges
             get
             {
                 bool admin = false;
-                IntPtr hAccessToken = IntPtr.Zero;
+                IntPtr tokenGroups = IntPtr.Zero;
 
                 // open calling thread access token
                 IntPtr tokenHandle;
@@ -107,16 +107,16 @@ namespace Intel.Ixterix.Common.Privileges
                     PrivilegeMethods.GetTokenInformation(tokenHandle, tknInfo, IntPtr.Zero, 0, out length);
 
                     // allocate buffer
-                    hAccessToken = Marshal.AllocHGlobal(length);
+                    tokenGroups = Marshal.AllocHGlobal(length);
 
                     // ask Win32 to populate buffer
-                    if (PrivilegeMethods.GetTokenInformation(tokenHandle, tknInfo, hAccessToken, length, out length))
+                    if (PrivilegeMethods.GetTokenInformation(tokenHandle, tknInfo, tokenGroups, length, out length))
                     {
                         //first convert token information class into a TOKEN_GROUPS struct
-                        int groupCount = Marshal.ReadInt32(hAccessToken);
+                        int groupCount = Marshal.ReadInt32(tokenGroups);
 
                         // The group array follows TOKEN_GROUPS.GroupCount, aligned to a pointer
-                        ulong adv = (ulong)hAccessToken + (ulong)IntPtr.Size;
+                        ulong groupAddress = (ulong)tokenGroups + (ulong)IntPtr.Size;
 
                         // Value of WinBuiltinAdministratorsSid in the WELL_KNOWN_SID_TYPE
                         // enumeration.
@@ -128,7 +128,7 @@ namespace Intel.Ixterix.Common.Privileges
                         for (int i = 0; i < groupCount; i++)
                         {
                             SID_AND_ATTRIBUTES sidAndAttributes =
-                                (SID_AND_ATTRIBUTES)Marshal.PtrToStructure((IntPtr)adv, typeof(SID_AND_ATTRIBUTES));
+                                (SID_AND_ATTRIBUTES)Marshal.PtrToStructure((IntPtr)groupAddress, typeof(SID_AND_ATTRIBUTES));
 
                             // The group counts only when it is in the token and enabled.
                             if (PrivilegeMethods.IsWellKnownSid(sidAndAttributes.Sid, WinBuiltinAdministratorsSid)
@@ -140,15 +140,15 @@ namespace Intel.Ixterix.Common.Privileges
 
                             // Each step moves by the marshalled size of one entry. For example,
                             // with 16 byte entries the third entry starts at base + 8 + 32.
-                            adv += (ulong)Marshal.SizeOf(typeof(SID_AND_ATTRIBUTES));
+                            groupAddress += (ulong)Marshal.SizeOf(typeof(SID_AND_ATTRIBUTES));
                         }
                     }
                 }
                 finally
                 {
-                    if (IntPtr.Zero != hAccessToken)
+                    if (IntPtr.Zero != tokenGroups)
                     {
-                        Marshal.FreeHGlobal(hAccessToken);
+                        Marshal.FreeHGlobal(tokenGroups);
                     }
 
                     // The token handle is closed even when reading the groups fails. A failed
@@ -342,9 +342,9 @@ namespace Intel.Ixterix.Common.Privileges
         /// Elevate or restore the privileges.
         /// </summary>
         /// <param name="privilegeList">The privilege list with attributes.</param>
-        /// <param name="disable">True to disable the privilege, false otherwise.</param>
+        /// <param name="disableAllPrivileges">True to disable every privilege of the token, false to apply the list.</param>
         /// <returns>True if successful, false otherwise.</returns> 
-        private static bool SetPrivilege(IList<LUID_AND_ATTRIBUTES> privilegeList, bool disable)
+        private static bool SetPrivilege(IList<LUID_AND_ATTRIBUTES> privilegeList, bool disableAllPrivileges)
         {
             bool result = false;
             IntPtr hToken;
@@ -379,7 +379,7 @@ namespace Intel.Ixterix.Common.Privileges
 
                 // The second argument is DisableAllPrivileges. When true, every privilege in the
                 // token is turned off and the list passed in is ignored.
-                result = PrivilegeMethods.AdjustTokenPrivileges(hToken, disable, ref tokenPrivileges, Marshal.SizeOf(tokenPrivileges), IntPtr.Zero, IntPtr.Zero);
+                result = PrivilegeMethods.AdjustTokenPrivileges(hToken, disableAllPrivileges, ref tokenPrivileges, Marshal.SizeOf(tokenPrivileges), IntPtr.Zero, IntPtr.Zero);
 
                 // AdjustTokenPrivileges can return success while setting last error to
                 // ERROR_NOT_ALL_ASSIGNED, so last error must be checked as well.
