@@ -121,7 +121,7 @@ namespace Intel.Ixterix.Common.Resources
        private static void CloseHandler(DependencyObject obj, DependencyPropertyChangedEventArgs args)
        {
            // Skipped in the designer so design-time previews never get live click handlers.
-           if (DesignerHelper.IsIsDesignMode)
+           if (DesignerHelper.IsInDesignMode)
            {
                return;
            }
@@ -308,7 +308,7 @@ namespace Intel.Ixterix.Common.Resources
        /// <param name="args">The args.</param>
        private static void MinimizeHandler(DependencyObject obj, DependencyPropertyChangedEventArgs args)
        {
-           if (DesignerHelper.IsIsDesignMode)
+           if (DesignerHelper.IsInDesignMode)
            {
                return;
            }
@@ -378,7 +378,7 @@ namespace Intel.Ixterix.Common.Resources
        /// <param name="args">The args.</param>
        private static void DragHandler(DependencyObject obj, DependencyPropertyChangedEventArgs args)
        {
-           if (DesignerHelper.IsIsDesignMode)
+           if (DesignerHelper.IsInDesignMode)
            {
                return;
            }

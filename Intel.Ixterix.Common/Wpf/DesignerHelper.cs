@@ -8,7 +8,7 @@ namespace Intel.Ixterix.Common.Wpf
     /// </summary>
     public static class DesignerHelper
     {
-        public static bool IsIsDesignMode
+        public static bool IsInDesignMode
         {
             get
             {

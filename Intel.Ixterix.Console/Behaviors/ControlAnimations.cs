@@ -69,7 +69,7 @@ namespace Intel.Ixterix.Console.Behaviors
         {
             // In the designer this returns early, so no Loaded handler is attached and controls
             // show at full size.
-            if (DesignerHelper.IsIsDesignMode)
+            if (DesignerHelper.IsInDesignMode)
                 return;
 
             var element = obj as FrameworkElement;
@@ -145,7 +145,7 @@ namespace Intel.Ixterix.Console.Behaviors
         private static void OnHeightChanged(DependencyObject obj,
                                             DependencyPropertyChangedEventArgs args)
         {
-            if (DesignerHelper.IsIsDesignMode)
+            if (DesignerHelper.IsInDesignMode)
                 return;
 
             var element = obj as FrameworkElement;
@@ -172,7 +172,7 @@ namespace Intel.Ixterix.Console.Behaviors
         private static void OnWidthChanged(DependencyObject obj,
                                            DependencyPropertyChangedEventArgs args)
         {
-            if (DesignerHelper.IsIsDesignMode)
+            if (DesignerHelper.IsInDesignMode)
                 return;
 
             var element = obj as FrameworkElement;

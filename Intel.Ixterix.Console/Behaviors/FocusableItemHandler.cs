@@ -33,7 +33,7 @@ namespace Intel.Ixterix.Console.Behaviors
         /// </summary>
         public static void Handler(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            if (DesignerHelper.IsIsDesignMode)
+            if (DesignerHelper.IsInDesignMode)
                 return;
 
             var element = o as UserControl;
