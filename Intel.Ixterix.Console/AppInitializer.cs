@@ -172,7 +172,7 @@ namespace Intel.Ixterix.Console
 		{
 			// All values are strings. The allocation interval is "10000" ms, the reconnection
 			// timeout is "00:00:05" and the update interval is "06:00:00".
-			var defaultSettings = new Dictionary<string, object>
+			return new Dictionary<string, object>
 				{
 					{ "Console::StorageAllocationUpdateInterval", TimeSpan.FromSeconds(10).TotalMilliseconds.ToString() },
 					{ "Console::ServiceReconnectionTimeout", TimeSpan.FromSeconds(5).ToString() },
@@ -197,8 +197,6 @@ namespace Intel.Ixterix.Console
 						"00000000-0000-0000-0000-000000000000"
 					},
 				};
-
-			return defaultSettings;
 		}
 	}
 }

@@ -155,7 +155,7 @@ namespace Intel.Ixterix.Console.Models
         /// <param name="package">The package.</param>
         /// <param name="directory">The directory.</param>
         /// <param name="location">The location inside the package.</param>
-        private static void AddDirectoryToPackageFile(System.IO.Packaging.Package package, DirectoryInfo directory, string location)
+        private static void AddDirectoryToPackageFile(Package package, DirectoryInfo directory, string location)
         {
             // Recursive walk; location builds up per level, e.g. "" then "\bin" then "\bin\x86",
             // so a file a.dll in bin gets the relative URI ".\bin\a.dll".

@@ -164,10 +164,9 @@ namespace Intel.Ixterix.Console.Models
 
             try
             {
-                var args = new StatusChangedEventArgs(status);
                 // Handler exceptions are logged and rethrown to the caller, which may be the
                 // service callback or the keep-alive timer.
-                this.StatusChanged.Raise(this, args);
+                this.StatusChanged.Raise(this, new StatusChangedEventArgs(status));
             }
             catch (Exception exception)
             {

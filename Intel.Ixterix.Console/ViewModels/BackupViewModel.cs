@@ -77,9 +77,7 @@ namespace Intel.Ixterix.Console.ViewModels
             // resource gives an empty description instead of an exception.
             object resourceValue = Application.Current == null ? null : Application.Current.TryFindResource(resourceKey);
             // Format argument 0 is the client name and argument 1 the last backup time.
-            string statusDescription = resourceValue == null ? string.Empty : string.Format((string)resourceValue, clientName, lastBackupTime);
-
-            return statusDescription;
+            return resourceValue == null ? string.Empty : string.Format((string)resourceValue, clientName, lastBackupTime);
         }
     }
 }

@@ -93,12 +93,11 @@ namespace Intel.Ixterix.Console.ViewModels
         /// A new ProcessStartInfo is built on each read from the model's current status, so the
         /// model must be set before this is read.
         /// </summary>
-        public System.Diagnostics.ProcessStartInfo ConfigurationApplication
+        public ProcessStartInfo ConfigurationApplication
         {
             get
             {
-                ProcessStartInfo processStartInfo = new ProcessStartInfo(model.Status.ConfigurationApplication);
-                return processStartInfo;
+                return new ProcessStartInfo(model.Status.ConfigurationApplication);
             }
         }
 
