@@ -98,7 +98,7 @@ namespace Intel.Ixterix.Console
 					{
 						// The handler is attached before Initialize is called, so completion
 						// cannot be missed.
-						appInitializer.Initialized += (sender1, e2) =>
+						appInitializer.Initialized += (initializer, args) =>
 							{
 								waitWindow.Dispatcher.Invoke(new Action(() =>
 									{

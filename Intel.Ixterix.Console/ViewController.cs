@@ -37,13 +37,13 @@ namespace Intel.Ixterix.Console
 
 		public void OpenSoftwareUpdateWindow()
 		{
-			var clientWindow = new SoftwareUpdateWindow
+			var updateWindow = new SoftwareUpdateWindow
 				{
 					Owner = Window.GetWindow(mainWindow),
 					WindowStartupLocation = WindowStartupLocation.CenterOwner
 				};
 
-			clientWindow.ShowDialog();
+			updateWindow.ShowDialog();
 		}
 
 		private void ShowFreeSpaceWindowInternal()

@@ -15,7 +15,7 @@ namespace Intel.Ixterix.Console.Behaviors
         public static readonly DependencyProperty IsFocusSynchronizedProperty =
             DependencyProperty.RegisterAttached("IsFocusSynchronized",
             typeof(bool), typeof(FocusableItemHandler),
-            new UIPropertyMetadata(false, Handler));
+            new UIPropertyMetadata(false, IsFocusSynchronizedHandler));
 
         public static bool GetIsFocusSynchronized(DependencyObject obj)
         {
@@ -31,7 +31,7 @@ namespace Intel.Ixterix.Console.Behaviors
         /// Does nothing in design mode or on elements that are not UserControls, so the flag has no
         /// effect there.
         /// </summary>
-        public static void Handler(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        public static void IsFocusSynchronizedHandler(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             if (DesignerHelper.IsInDesignMode)
                 return;

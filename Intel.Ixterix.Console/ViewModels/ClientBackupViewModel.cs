@@ -50,7 +50,7 @@ namespace Intel.Ixterix.Console.ViewModels
         {
             EnsureClientInstallerResolved();
 
-            System.Threading.ThreadPool.QueueUserWorkItem(callBack =>
+            System.Threading.ThreadPool.QueueUserWorkItem(state =>
             {
                 try
                 {
