@@ -70,7 +70,7 @@ namespace Intel.Ixterix.RstInterop
         /// <summary>
         /// IOCTL raid configuration message
         /// </summary>
-        private static readonly uint IoctlRaidGetSetConfig = DriverHelpers.ControlCode(RaidCfgType, 0x804, MethodBuffered, MethodBuffered);
+        private static readonly uint IoctlRaidGetSetConfig = DriverHelpers.ControlCode(RaidCfgType, 0x804, MethodBuffered, DriverHelpers.FileAnyAccess);
 
         /// <summary>
         /// Cached value for the default volume number, which is safe as it won't change once the 
@@ -928,7 +928,7 @@ namespace Intel.Ixterix.RstInterop
                 }
                 else
                 {
-                    this.SetField(GroupNumber.Volume, i, FieldId.VolumeAction, 0);
+                    this.SetField(GroupNumber.Volume, i, FieldId.VolumeAction, (int)VolumeAction.NoneVolume);
                 }
             }
 
@@ -958,7 +958,7 @@ namespace Intel.Ixterix.RstInterop
                 }
                 else
                 {
-                    this.SetDiskField((uint)i, FieldId.DiskAction, 0);
+                    this.SetDiskField((uint)i, FieldId.DiskAction, (int)DiskAction.NoneDisk);
                 }
             }
 
@@ -998,7 +998,7 @@ namespace Intel.Ixterix.RstInterop
             {
                 // A leftover error code is cleared first, so HandleTriggerError reports only the
                 // result of this trigger.
-                this.SetField(GroupNumber.Config, 0, FieldId.ConfigErrorNumber, 0);
+                this.SetField(GroupNumber.Config, 0, FieldId.ConfigErrorNumber, (int)ConfigStatus.Ok);
             }
 
             int timeout = 0;
