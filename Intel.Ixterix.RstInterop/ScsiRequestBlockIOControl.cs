@@ -135,11 +135,11 @@ namespace Intel.Ixterix.RstInterop
                 result = HeaderLength.GetHashCode();
                 // Hashes the decoded signature without its NUL padding, so headers whose marshalled
                 // bytes are equal hash alike.
-                result = ((int)result * 397) ^ (Signature != null ? Signature.TrimEnd('\0').GetHashCode() : 0);
-                result = ((int)result * 397) ^ Timeout.GetHashCode();
-                result = ((int)result * 397) ^ ControlCode.GetHashCode();
-                result = ((int)result * 397) ^ ReturnCode.GetHashCode();
-                result = ((int)result * 397) ^ Length.GetHashCode();
+                result = (result * 397) ^ (Signature != null ? Signature.TrimEnd('\0').GetHashCode() : 0);
+                result = (result * 397) ^ Timeout.GetHashCode();
+                result = (result * 397) ^ ControlCode.GetHashCode();
+                result = (result * 397) ^ ReturnCode.GetHashCode();
+                result = (result * 397) ^ Length.GetHashCode();
                 return result;
             }
         }

@@ -175,9 +175,9 @@ namespace Intel.Ixterix.RstInterop {
         {
             // Equality is byte-for-byte over the marshalled form, so string padding and every
             // field, including state and status words, must match.
-            var a = StructSerializer.RawSerialize(this);
-            var b = StructSerializer.RawSerialize(info);
-            return a.SequenceEqual(b);
+            var thisBytes = StructSerializer.RawSerialize(this);
+            var infoBytes = StructSerializer.RawSerialize(info);
+            return thisBytes.SequenceEqual(infoBytes);
         }
 
         public override int GetHashCode()
