@@ -558,20 +558,20 @@ namespace Intel.Ixterix.ServicePlugins.BririRo
         {
             // Sender and event data are ignored; status is rebuilt from the whole service each
             // time.
-            var pluginInfo = BuildStatusChangedEventArg(BackupService);
+            var args = BuildStatusChangedEventArg(BackupService);
 
             // Logged before the update, so "from" shows the previous status.
-            LoggingManager.Logger.LogInformation("[{0}] status changed from {1} to {2}", PluginInfo.Name, PluginInfo.Status, pluginInfo.PluginInfo.Status);
+            LoggingManager.Logger.LogInformation("[{0}] status changed from {1} to {2}", PluginInfo.Name, PluginInfo.Status, args.PluginInfo.Status);
 
-            foreach (var info in pluginInfo.PluginInfo.PropertyBag)
+            foreach (var entry in args.PluginInfo.PropertyBag)
             {
-                LoggingManager.Logger.LogInformation("\tPropertyBag[\"{0}'] = \"{1}\"", info.Key, info.Value);
+                LoggingManager.Logger.LogInformation("\tPropertyBag[\"{0}'] = \"{1}\"", entry.Key, entry.Value);
             }
 
             // Updated before raising, so handlers reading PluginInfo see the new status.
-            PluginInfo.Status = pluginInfo.PluginInfo.Status;
+            PluginInfo.Status = args.PluginInfo.Status;
 
-            StatusChangedEvent.Raise(this, pluginInfo);
+            StatusChangedEvent.Raise(this, args);
 
             LoggingManager.Logger.LogInformation("[{0}] Status changed event fired...", PluginInfo.Name);
         }
