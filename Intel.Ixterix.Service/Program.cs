@@ -64,9 +64,9 @@ namespace Intel.Ixterix.Service
             // escape Main because this call sits outside the try.
             using (RegistryKey baseRegistryKey = Registry.LocalMachine.CreateSubKey(RegistryKeyIntel, RegistryKeyPermissionCheck.ReadSubTree))
             {
-                RegistryProvider value = new RegistryProvider(baseRegistryKey);
+                RegistryProvider provider = new RegistryProvider(baseRegistryKey);
                 // Only the presence of the FactoryMode name counts; its value is not examined.
-                isEnabled = value.Keys.Contains(FactoryModeKeyName);
+                isEnabled = provider.Keys.Contains(FactoryModeKeyName);
             }
 
             return isEnabled;
