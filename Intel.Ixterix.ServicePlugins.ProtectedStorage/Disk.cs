@@ -7,7 +7,7 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
     public class Disk
     {
         /// <summary>
-        /// Degraded when the redundant-degraded flag is set on the disk, otherwise Ok.
+        /// Failed when the redundant-degraded flag is set on the disk, otherwise Normal.
         /// </summary>
         public DiskState State { get; set; }
         /// <summary>

@@ -6,7 +6,6 @@ using Intel.Ixterix.Common;
 using Intel.Ixterix.Logging;
 using Intel.Ixterix.RstInterop;
 using System.ServiceModel;
-using RstVolumeState = Intel.Ixterix.RstInterop.RaidDevSummary;
 
 namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
 {
@@ -232,7 +231,7 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
                 List<DiskInformation> diskInformation = ProtectedStorageSource.GetDiskInformation();
                 // Find returns null for an unknown port, and the log line then throws, which
                 // surfaces as a fault.
-                DiskInformation repairDisk = diskInformation.Find(di => (long)di.BusId == portNumber);
+                DiskInformation repairDisk = diskInformation.Find(di => di.BusId == portNumber);
                 LoggingManager.Logger.LogInformation("Repairing with disk on port {0} serial number {1}", portNumber, repairDisk.SerialNumber);
                 ProtectedStorageSource.ReplaceFailedDisk(repairDisk);
             }
@@ -260,9 +259,9 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
             {
                 List<DiskInformation> diskInformation = ProtectedStorageSource.GetDiskInformation();
                 // A null result for an unknown port ends in a fault before AddNewDisk is reached.
-                DiskInformation repairDisk = diskInformation.Find(di => (long)di.BusId == portNumber);
-                LoggingManager.Logger.LogInformation("Extending with disk on port {0} serial number {1}", portNumber, repairDisk.SerialNumber);
-                ProtectedStorageSource.AddNewDisk(repairDisk);
+                DiskInformation newDisk = diskInformation.Find(di => di.BusId == portNumber);
+                LoggingManager.Logger.LogInformation("Extending with disk on port {0} serial number {1}", portNumber, newDisk.SerialNumber);
+                ProtectedStorageSource.AddNewDisk(newDisk);
             }
             catch (Exception exc)
             {
@@ -732,20 +731,20 @@ namespace Intel.Ixterix.ServicePlugins.ProtectedStorage
             }
 
             //Assume a linear velocity.
-            double unitsPerSecondPerPercent;
+            double millisecondsPerPercent;
             // Milliseconds per percent across the window. Example: 10% to 14% over 400000 ms gives
             // 100000 ms per percent.
-            unitsPerSecondPerPercent = migrationDuration.TotalMilliseconds 
+            millisecondsPerPercent = migrationDuration.TotalMilliseconds 
                 / (double)(lastMigrationPercent.Value - oldMigrationPercent.Value);
 
             LoggingManager.Logger.LogInformation("Velocity at {0}% was {1}",
-                lastMigrationPercent.Value, unitsPerSecondPerPercent);
+                lastMigrationPercent.Value, millisecondsPerPercent);
 
             // With the example, at 14% there is 86% left, so 86 × 100000 ms is about 2.4 hours.
             double percentRemaining = (100 - (double)lastMigrationPercent.Value);
 
             // Cast to int caps the estimate near 24.8 days; larger products overflow.
-            return TimeSpan.FromMilliseconds((int)(percentRemaining * unitsPerSecondPerPercent));
+            return TimeSpan.FromMilliseconds((int)(percentRemaining * millisecondsPerPercent));
         }
 
 
