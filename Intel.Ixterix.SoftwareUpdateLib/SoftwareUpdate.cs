@@ -411,11 +411,11 @@ namespace Intel.Ixterix.SoftwareUpdateLib
                 using (var updateStream = new MemoryStream())
                 {
                     //acquire the signed manifest
-                    var webDownloader = new WebDownload(manifestUrl, updateStream); //if we ever support encrypted manifests, we will want to pass in a trusted CSP here for verification
-                    webDownloader.AsyncBeginDownload();
+                    var manifestDownloader = new WebDownload(manifestUrl, updateStream); //if we ever support encrypted manifests, we will want to pass in a trusted CSP here for verification
+                    manifestDownloader.AsyncBeginDownload();
 
-                    var result = webDownloader.JoinDownload();
-                    webDownloader.Dispose();
+                    var result = manifestDownloader.JoinDownload();
+                    manifestDownloader.Dispose();
                     if (result != AcquireStatus.Completed)
                     {
                         OnStatusUpdate(new UpdateStatusEventArgs { Status = SoftwareUpdateStatus.ManifestError });
@@ -429,20 +429,20 @@ namespace Intel.Ixterix.SoftwareUpdateLib
                     var availableDownloads = UpdateManifest.ProcessManifestFile(updateStream);
 
                     //find update version and platform relevant to our product
-                    foreach (var udpate in availableDownloads.Where(v => v.ProductName == productName))
+                    foreach (var update in availableDownloads.Where(v => v.ProductName == productName))
                     {
                         //check local version against our last version
                         LoggingManager.Logger.LogInformation("Current Product Version: " + currentProductVersion.ToString());
-                        LoggingManager.Logger.LogInformation("Manifest Version: " + udpate.UpdateVersion.ToString());
-                        if (currentProductVersion < udpate.UpdateVersion)
+                        LoggingManager.Logger.LogInformation("Manifest Version: " + update.UpdateVersion.ToString());
+                        if (currentProductVersion < update.UpdateVersion)
                         {
                             // languageMatch is only reassigned for newer entries. It is the key
                             // DownloadAndVerifyUpdate later uses.
-                            languageMatch = GetClosestLanguageMatch(udpate);
+                            languageMatch = GetClosestLanguageMatch(update);
                             if (!string.IsNullOrEmpty(languageMatch))
                             {
-                                OnStatusUpdate(SoftwareUpdateStatus.UpdateAvailable, udpate, false);
-                                availableUpdate = udpate;
+                                OnStatusUpdate(SoftwareUpdateStatus.UpdateAvailable, update, false);
+                                availableUpdate = update;
                                 break;
                             }
                         }
