@@ -43,9 +43,9 @@ namespace Intel.Ixterix.Logging
                         //Find the configuration build setting.
                         object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(false);
                         AssemblyConfigurationAttribute assemblyConfiguration = null;
-                        foreach (object a in attributes)
+                        foreach (object attribute in attributes)
                         {
-                            assemblyConfiguration = a as AssemblyConfigurationAttribute;
+                            assemblyConfiguration = attribute as AssemblyConfigurationAttribute;
                             if (assemblyConfiguration != null)
                             {
                                 break;
