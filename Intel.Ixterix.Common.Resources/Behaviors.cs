@@ -417,7 +417,7 @@ namespace Intel.Ixterix.Common.Resources
        /// commands through the MinimizeWindow and RestoreWindow extensions.
        /// </summary>
        public static readonly DependencyProperty NativeWindowBehaviorProperty =
-           DependencyProperty.RegisterAttached("NativeWindowBehavior", typeof(bool), typeof(Behaviors), new UIPropertyMetadata(false, Handler));
+           DependencyProperty.RegisterAttached("NativeWindowBehavior", typeof(bool), typeof(Behaviors), new UIPropertyMetadata(false, NativeWindowBehaviorHandler));
 
        /// <summary>
        /// Gets the native window behavior.
@@ -442,7 +442,7 @@ namespace Intel.Ixterix.Common.Resources
        /// <summary>
        /// Handles the native behaviors of the window.
        /// </summary>
-       private static void Handler(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+       private static void NativeWindowBehaviorHandler(DependencyObject obj, DependencyPropertyChangedEventArgs args)
        {
            var target = obj as Window;
            if (target == null)
@@ -491,15 +491,15 @@ namespace Intel.Ixterix.Common.Resources
                int cmdID = wParam.ToInt32() & 0xFFF0;
                if (cmdID == (int)WindowMessages.SC_MINIMIZE)
                {
-                   var window1 = (Window)HwndSource.FromHwnd(hwnd).RootVisual;
-                   window1.MinimizeWindow();
+                   var window = (Window)HwndSource.FromHwnd(hwnd).RootVisual;
+                   window.MinimizeWindow();
                    handled = true;
                }
                else if (cmdID == (int)WindowMessages.SC_RESTORE
                    || cmdID == (int)WindowMessages.SC_MAXIMIZE)
                {
-                   var window2 = (Window)HwndSource.FromHwnd(hwnd).RootVisual;
-                   window2.RestoreWindow();
+                   var window = (Window)HwndSource.FromHwnd(hwnd).RootVisual;
+                   window.RestoreWindow();
                    // Marking the message handled stops the default window procedure from also
                    // minimizing, restoring or maximizing the window.
                    handled = true;
