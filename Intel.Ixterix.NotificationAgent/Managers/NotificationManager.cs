@@ -28,7 +28,7 @@ namespace Intel.Ixterix.NotificationAgent.Managers
         private IServiceManager serviceManager;
         private ConfigurationProvider configurationProvider;
         private Timer timer;
-        private EventHandler<StatusChangedEventArgs> onStatusChanged = (e, s) => { };
+        private EventHandler<StatusChangedEventArgs> onStatusChanged = (sender, e) => { };
 
         public NotificationManager()
         {

@@ -7,8 +7,6 @@ using Intel.Ixterix.Common;
 using Intel.Ixterix.Logging;
 using Intel.Ixterix.Console.NotificationService;
 
-using Timespan = System.TimeSpan;
-
 namespace Intel.Ixterix.NotificationAgent.Managers
 {
     /// <summary>
@@ -67,7 +65,7 @@ namespace Intel.Ixterix.NotificationAgent.Managers
                         if (status.IsServiceInstalled() && ServiceControllerStatus.Running != status.GetCurrentServiceStatus())
                         {
                             LoggingManager.Logger.LogInformation("[{0}] Attempting to start service '{1}'", "ServiceManager", status.ServiceName);
-                            status.StartService(Timespan.FromSeconds(10.0));
+                            status.StartService(TimeSpan.FromSeconds(10.0));
                         }
 
                         LoggingManager.Logger.LogInformation("[{0}] Attempting to open another connection to the HomeHub service...", "ServiceManager");
@@ -128,8 +126,8 @@ namespace Intel.Ixterix.NotificationAgent.Managers
         /// <summary>
         /// Disposes the specified disposing.
         /// </summary>
-        /// <param name="disposed">if set to <c>true</c> [disposed].</param>
-        protected virtual void Dispose(bool disposed)
+        /// <param name="disposing">if set to <c>true</c> [disposing].</param>
+        protected virtual void Dispose(bool disposing)
         {
             if (this.client != null)
             {
